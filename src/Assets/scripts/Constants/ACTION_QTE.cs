@@ -1,0 +1,12 @@
+public enum ACTION_QTE
+{
+	SWIPE,
+	TAP,
+	SWIPE_2,
+	TAP_2,
+	SWIPE_3,
+	TAP_3,
+	CONNECT_2,
+	CONNECT_3,
+	CONNECT_4
+}

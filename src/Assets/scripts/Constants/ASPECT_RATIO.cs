@@ -1,0 +1,7 @@
+public enum ASPECT_RATIO
+{
+	ASPECT_3X2,
+	ASPECT_4X3,
+	ASPECT_16X9,
+	DEFAULT
+}

@@ -1,0 +1,7 @@
+public enum BUTTON_STATE
+{
+	UP,
+	DOWN,
+	OVER,
+	CLICK
+}

@@ -1,0 +1,7 @@
+internal enum CHAINS_PANEL_STATE
+{
+	WAITING,
+	IN,
+	IDLE,
+	OUT
+}

@@ -1,0 +1,5 @@
+public enum CONTROL_TYPE
+{
+	BUTTONS,
+	SWIPES
+}

@@ -1,0 +1,5 @@
+public enum CURRENT_STATE
+{
+	WORLD_SELECT,
+	LEVEL_SELECT
+}

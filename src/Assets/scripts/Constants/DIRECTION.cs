@@ -1,0 +1,7 @@
+internal enum DIRECTION
+{
+	UP,
+	DOWN,
+	LEFT,
+	RIGHT
+}

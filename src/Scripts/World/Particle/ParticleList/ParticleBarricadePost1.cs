@@ -1,0 +1,29 @@
+using UnityEngine;
+
+public class ParticleBarricadePost1 : ParticleBase, ICacheableElement
+{
+    private CacheReturn<ICacheableElement> _returnFunction;
+
+    public ParticleBarricadePost1() : base(ASSET.Barricade_Post_1)
+    {
+    }
+
+    public void setReturnFunction(CacheReturn<ICacheableElement> pReturnFunction)
+    {
+        _returnFunction = pReturnFunction;
+    }
+
+    public override void dispose()
+    {
+        base.dispose();
+        _returnFunction(this);
+    }
+
+    Transform ICacheableElement.rootTransform
+    {
+        get
+        {
+            return rootTransform;
+        }
+    }
+}

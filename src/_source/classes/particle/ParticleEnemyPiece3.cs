@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class ParticleEnemyPiece3 : ParticleBase, ICacheableElement
+{
+    private CacheReturn<ICacheableElement> _returnFunction;
+
+    public ParticleEnemyPiece3()
+        : base(ASSET.Enemy_Part_3)
+    {
+    }
+
+    public void setReturnFunction(CacheReturn<ICacheableElement> pReturnFunction)
+    {
+        this._returnFunction = pReturnFunction;
+    }
+
+    public override void dispose()
+    {
+        base.dispose();
+        this._returnFunction(this);
+    }
+
+    Transform ICacheableElement.rootTransform
+    {
+        get
+        {
+            return this.rootTransform;
+        }
+    }
+}

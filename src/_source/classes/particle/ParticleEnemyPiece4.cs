@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class ParticleEnemyPiece4 : ParticleBase, ICacheableElement
+{
+    private CacheReturn<ICacheableElement> _returnFunction;
+
+    public ParticleEnemyPiece4()
+        : base(ASSET.Enemy_Part_4)
+    {
+    }
+
+    public void setReturnFunction(CacheReturn<ICacheableElement> pReturnFunction)
+    {
+        this._returnFunction = pReturnFunction;
+    }
+
+    public override void dispose()
+    {
+        base.dispose();
+        this._returnFunction(this);
+    }
+
+    Transform ICacheableElement.rootTransform
+    {
+        get
+        {
+            return this.rootTransform;
+        }
+    }
+}
