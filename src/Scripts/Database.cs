@@ -296,14 +296,14 @@ class Database {
 			case 0: case 1:
 				switch (pType) {
 				case TYPE_ENEMY.HIGH:
-					switch (SoltaRa.instance.random.getRandomInt(0, 1))
+					switch (WMCloud.instance.random.getRandomInt(0, 1))
 					{
 						case 0: return ASSET.Enemy_Axe_HIGH;
 						case 1: return ASSET.Enemy_Sword_HIGH;
 						default: return ASSET.NONE;
 					}
 				case TYPE_ENEMY.LOW:
-					switch (SoltaRa.instance.random.getRandomInt(0, 1))
+					switch (WMCloud.instance.random.getRandomInt(0, 1))
 					{
 						case 0: return ASSET.Enemy_Axe_LOW;
 						case 1: return ASSET.Enemy_Sword_LOW;
@@ -325,14 +325,14 @@ class Database {
 			case 2:
 				switch (pType) {
 				case TYPE_ENEMY.HIGH:
-					switch (SoltaRa.instance.random.getRandomInt(0, 1))
+					switch (WMCloud.instance.random.getRandomInt(0, 1))
 					{
 						case 0: return ASSET.Enemy_Axe_HIGH;
 						case 1: return ASSET.Enemy_Sword_HIGH;
 						default: return ASSET.NONE;
 					}
 				case TYPE_ENEMY.LOW:
-					switch (SoltaRa.instance.random.getRandomInt(0, 1))
+					switch (WMCloud.instance.random.getRandomInt(0, 1))
 					{
 						case 0: return ASSET.Enemy_Axe_LOW;
 						case 1: return ASSET.Enemy_Sword_LOW;
@@ -354,14 +354,14 @@ class Database {
 			case 3:
 				switch (pType) {
 				case TYPE_ENEMY.HIGH:
-					switch (SoltaRa.instance.random.getRandomInt(0, 1))
+					switch (WMCloud.instance.random.getRandomInt(0, 1))
 					{
 						case 0: return ASSET.Enemy_Axe_HIGH;
 						case 1: return ASSET.Enemy_Sword_HIGH;
 						default: return ASSET.NONE;
 					}
 				case TYPE_ENEMY.LOW:
-					switch (SoltaRa.instance.random.getRandomInt(0, 1))
+					switch (WMCloud.instance.random.getRandomInt(0, 1))
 					{
 						case 0: return ASSET.Enemy_Axe_LOW;
 						case 1: return ASSET.Enemy_Sword_LOW;
@@ -383,14 +383,14 @@ class Database {
 			case 4:
 				switch (pType) {
 				case TYPE_ENEMY.HIGH:
-					switch (SoltaRa.instance.random.getRandomInt(0, 1))
+					switch (WMCloud.instance.random.getRandomInt(0, 1))
 					{
 						case 0: return ASSET.Enemy_Axe_HIGH;
 						case 1: return ASSET.Enemy_Sword_HIGH;
 						default: return ASSET.NONE;
 					}
 				case TYPE_ENEMY.LOW:
-					switch (SoltaRa.instance.random.getRandomInt(0, 1))
+					switch (WMCloud.instance.random.getRandomInt(0, 1))
 					{
 						case 0: return ASSET.Enemy_Axe_LOW;
 						case 1: return ASSET.Enemy_Sword_LOW;
@@ -412,14 +412,14 @@ class Database {
 			case 5:
 				switch (pType) {
 				case TYPE_ENEMY.HIGH:
-					switch (SoltaRa.instance.random.getRandomInt(0, 1))
+					switch (WMCloud.instance.random.getRandomInt(0, 1))
 					{
 						case 0: return ASSET.Enemy_Axe_HIGH;
 						case 1: return ASSET.Enemy_Sword_HIGH;
 						default: return ASSET.NONE;
 					}
 				case TYPE_ENEMY.LOW:
-					switch (SoltaRa.instance.random.getRandomInt(0, 1))
+					switch (WMCloud.instance.random.getRandomInt(0, 1))
 					{
 						case 0: return ASSET.Enemy_Axe_LOW;
 						case 1: return ASSET.Enemy_Sword_LOW;

@@ -268,7 +268,7 @@ public class ScreenAchievements : ScreenBase
 		
 		switch (pInput)
 		{
-		case INPUT_TYPE.SCREEN:
+		case INPUT_TYPE.MOUSE:
 			switch (pPhase)
 			{
 			case INPUT_PHASE.DOWN:

@@ -177,7 +177,7 @@ class TutorialHammerAdv : StationHammerAdv {
         switch (pPhase) {
             case INPUT_PHASE.DOWN:
                 switch (pInput) {
-                    case INPUT_TYPE.TOUCH:
+                    case INPUT_TYPE.MOUSE:
                         if (_tutList[_targetIndex] != null && _tutList[_targetIndex].isActive && _tapTimer < 0f && _tutList[_targetIndex].hitbox.contains(pt.x, pt.y)) {
                             if (_targetIndex > 0) _tapTimer = 0.9f;
                             _score += _tutList[_targetIndex].tapped();

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FlowData.Success;
 using Soomla.Profile;
 using System.Collections.Generic;
 using Soomla.Store;
@@ -88,7 +87,7 @@ public class ScreenRateUsNag : ScreenHelp
 	protected override void _closeScreen()
 	{
 		_tween.tween(_messageBox.pos, 0.1f, new Dictionary<string, float> {{"y", _messageBox.pos.y + 50}}, true, EASE.EASE_IN);
-		_tween.tween(_messageBox.pos, _TWEEN_TIME, new Dictionary<string, float> {{"y", -ConstantsApp.STAGE_CENTER_Y - 200}}, false, EASE.EASE_IN).onComplete(_onCloseComplete);
+		_tween.tween(_messageBox.pos, _TWEEN_TIME, new Dictionary<string, float> {{"y", -ConstantsApp.STAGE_CENTER_Y - 200}}, false, EASE.EASE_IN).onComplete(() => _onCloseComplete());
 
 		WMCloud.instance.sound.playClip(SOUND.maa_sfx_chain_out, 0.15f);
 	}

@@ -114,7 +114,7 @@ class Destructible : AnimatedElement
 					tParticle = ASSET.Enemy_explode_3;
 				}
 				
-				WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.SPAWN_FIGHTING_PARTICLE, new WMDictionary<string, object>().Add("prefab", (int)tParticle).Add("x", _enemy.transform.localPosition.x).Add("y", _enemy.transform.localPosition.y - 150).Add("z", _enemy.transform.localPosition.z).Add("rotX", 90f)));
+				WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.SPAWN_EFFECT, new WMDictionary<string, object>().Add("prefab", (int)tParticle).Add("x", _enemy.transform.localPosition.x).Add("y", _enemy.transform.localPosition.y - 150).Add("z", _enemy.transform.localPosition.z).Add("rotX", 90f)));
 				
 				_enemy.SetActive(false);
 			}
@@ -137,7 +137,7 @@ class Destructible : AnimatedElement
 		if(!_isAlive) { return; }
 		
 		float tTime = 0.075f + (0.4f * (WMCloud.instance.getInt(CLOUD.INT_COMBO_COUNT) / (float)ConstantsApp.MAX_COMBO));
-		WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.TIME_SKIP, new WMDictionary<string, object>().Add("time", tTime)));
+		WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.SLOW_TIME, new WMDictionary<string, object>().Add("time", tTime)));
 		
 		_isAlive = false;
 		
@@ -196,7 +196,7 @@ class Destructible : AnimatedElement
 			break;
 		}
 		
-		WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.SPAWN_FIGHTING_PARTICLE, new WMDictionary<string, object>().Add("prefab", (int)tParticle).Add("x", pos.x - 150).Add("y", pos.y)));
+		WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.SPAWN_EFFECT, new WMDictionary<string, object>().Add("prefab", (int)tParticle).Add("x", pos.x - 150).Add("y", pos.y)));
 		
 		ASSET tWood = ASSET.NONE;
 		int n = 20;

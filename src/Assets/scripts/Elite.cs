@@ -362,8 +362,8 @@ class Elite : Enemy
 			WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.FLASH_SCREEN));
 		});
 		
-		WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.SPAWN_FIGHTING_PARTICLE, new WMDictionary<string, object>().Add("prefab", (int)tExplosion).Add("x", pos.x).Add("y", pos.y - 100)));
-		WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.TIME_SKIP, new WMDictionary<string, object>().Add("time", _typeEnemy == TYPE_ENEMY.ELITE ? 1.25f : 1.75f)));
+		WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.SPAWN_EFFECT, new WMDictionary<string, object>().Add("prefab", (int)tExplosion).Add("x", pos.x).Add("y", pos.y - 100)));
+		WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.SLOW_TIME, new WMDictionary<string, object>().Add("time", _typeEnemy == TYPE_ENEMY.ELITE ? 1.25f : 1.75f)));
 	}
 	
 	protected override void _onAnimationEventAttackHit(AnimationEvent pAnimEvent)

@@ -245,7 +245,7 @@ class TutorialQuenchAdv : StationQuenchAdv {
 		}
 
 		switch(pInput) {
-			case INPUT_TYPE.TOUCH:
+			case INPUT_TYPE.MOUSE:
 				switch(pPhase) {
 					case INPUT_PHASE.UP:
 						_swiping = false;

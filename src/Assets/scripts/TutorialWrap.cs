@@ -96,7 +96,7 @@ class TutorialWrap : StationWrap {
 		if(!_tutActive) return;
 
 		switch(pInput) {
-			case INPUT_TYPE.TOUCH:
+			case INPUT_TYPE.MOUSE:
 				switch(pPhase) {
 					case INPUT_PHASE.DOWN:
 						doDragAnimation(-1);

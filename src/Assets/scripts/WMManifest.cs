@@ -217,6 +217,7 @@ public partial class WMManifest {
 		_paths.Add (ASSET.qte_slash_normal_1, "Prefabs/Particles/fighting/qte_slash_normal_1");
 		_paths.Add (ASSET.qte_slash_skull_1, "Prefabs/Particles/fighting/qte_slash_skull_1");
 		_paths.Add (ASSET.qte_slash_water_1, "Prefabs/Particles/fighting/qte_slash_water_1");
+		_paths.Add (ASSET.Smoke_Collsion, "Prefabs/Particles/fighting/Smoke_Collsion");
 		_paths.Add (ASSET.ui_button_tap_spark_1, "Prefabs/Particles/fighting/ui_button_tap_spark_1");
 		_paths.Add (ASSET.Loader_shine, "Prefabs/Particles/Loader_shine");
 		_paths.Add (ASSET.Main_menu_fire, "Prefabs/Particles/Main_menu_fire");
@@ -519,6 +520,7 @@ public partial class WMManifest {
 		_anim.Add (ANIM.Particle_swing_hitround, "swing_hitround");
 		_anim.Add (ANIM.Particle_swing_hitcircleblue, "swing_hitcircleblue");
 		_anim.Add (ANIM.Particle_swing_hitjab, "swing_hitjab");
+		_anim.Add (ANIM.Particle_hit_animated_10, "hit_animated_10");
 		_anim.Add (ANIM.wrap_seq_anim_wrap, "wrap");
 
 		// Sounds
@@ -553,8 +555,8 @@ public partial class WMManifest {
 		_sounds.Add (SOUND.metal_ding4, "Sound/CraftingResults/metal-ding4");
 		_sounds.Add (SOUND.metal_ding7, "Sound/CraftingResults/metal-ding7");
 		_sounds.Add (SOUND.metal_dong4, "Sound/CraftingResults/metal-dong4");
-		_sounds.Add (SOUND.SEE_18_41_Death_Planet_Ixtefen_669044, "Sound/CraftingResults/SEE_18_41_Death_Planet_Ixtefen_669044");
-		_sounds.Add (SOUND.SEE_18_42_Reaction_Twist_Ixtefen_669045_slamonly, "Sound/CraftingResults/SEE_18_42_Reaction_Twist_Ixtefen_669045_slamonly");
+		_sounds.Add (SOUND.SEE_18_41_Death_Planet_Muhrbeck_669044, "Sound/CraftingResults/SEE_18_41_Death_Planet_Muhrbeck_669044");
+		_sounds.Add (SOUND.SEE_18_42_Reaction_Twist_Muhrbeck_669045_slamonly, "Sound/CraftingResults/SEE_18_42_Reaction_Twist_Muhrbeck_669045_slamonly");
 		_sounds.Add (SOUND.SwordShing52, "Sound/CraftingResults/SwordShing52");
 		_sounds.Add (SOUND.yhah1_low_slow, "Sound/EliteAttack/yhah1-low-slow");
 		_sounds.Add (SOUND.eeeehhhn1_low, "Sound/EliteDeath/eeeehhhn1-low");
@@ -655,10 +657,12 @@ public partial class WMManifest {
 		_sounds.Add (SOUND.maa_vo_story_3, "Sound/VO/Intro/maa_vo_story_3");
 		_sounds.Add (SOUND.maa_vo_story_4, "Sound/VO/Intro/maa_vo_story_4");
 		_sounds.Add (SOUND.maa_vo_story_5, "Sound/VO/Intro/maa_vo_story_5");
+		_sounds.Add (SOUND.wood_dign_1, "Sound/wood_dign_1");
+		_sounds.Add (SOUND.wood_sword_hit_1, "Sound/wood_sword_hit_1");
 
 		// Folder
 		_soundfolders = new Dictionary<SOUND_FOLDER, SOUND[]> ();
-		_soundfolders.Add (SOUND_FOLDER.Sound, new SOUND[] {SOUND.agintro, SOUND.breath_blow_sfx, SOUND.breath_in_sfx, SOUND.flesh_sword_stab_01, SOUND.Ilmarinen_hammer, SOUND.Ilmarinen_quench_slow, SOUND.rope_tension, SOUND.sword_small_clang07, SOUND.sword_whoosh06, SOUND.sword_whoosh09, SOUND.sword_whoosh14, SOUND.torch_dungeon02});
+		_soundfolders.Add (SOUND_FOLDER.Sound, new SOUND[] {SOUND.agintro, SOUND.breath_blow_sfx, SOUND.breath_in_sfx, SOUND.flesh_sword_stab_01, SOUND.Ilmarinen_hammer, SOUND.Ilmarinen_quench_slow, SOUND.rope_tension, SOUND.sword_small_clang07, SOUND.sword_whoosh06, SOUND.sword_whoosh09, SOUND.sword_whoosh14, SOUND.torch_dungeon02, SOUND.wood_dign_1, SOUND.wood_sword_hit_1});
 		_soundfolders.Add (SOUND_FOLDER.AttackHitFlesh, new SOUND[] {SOUND.flesh_hit_quick1, SOUND.flesh_rip_short, SOUND.flesh_rip_short2, SOUND.scrape1_high});
 		_soundfolders.Add (SOUND_FOLDER.AttackHitHammer, new SOUND[] {SOUND.wood_hit1, SOUND.wood_hit3, SOUND.wood_hit5, SOUND.wood_hit6});
 		_soundfolders.Add (SOUND_FOLDER.AttackHitHone, new SOUND[] {SOUND.metal_sword_hone2, SOUND.metal_sword_hone3, SOUND.metal_sword_hone4, SOUND.metal_sword_hone7_down, SOUND.metal_sword_slice4});
@@ -666,7 +670,7 @@ public partial class WMManifest {
 		_soundfolders.Add (SOUND_FOLDER.AttackHitSauron, new SOUND[] {SOUND.maa_sfx_sauron_hit});
 		_soundfolders.Add (SOUND_FOLDER.AttackHitWhisker, new SOUND[] {SOUND.cat_meow_happy_03, SOUND.cat_meow_little_angry_02, SOUND.cat_purring_happy_01});
 		_soundfolders.Add (SOUND_FOLDER.Block, new SOUND[] {SOUND.CrashWood, SOUND.metal_dang2_low});
-		_soundfolders.Add (SOUND_FOLDER.CraftingResults, new SOUND[] {SOUND.metal_ding4, SOUND.metal_ding7, SOUND.metal_dong4, SOUND.SEE_18_41_Death_Planet_Ixtefen_669044, SOUND.SEE_18_42_Reaction_Twist_Ixtefen_669045_slamonly, SOUND.SwordShing52});
+		_soundfolders.Add (SOUND_FOLDER.CraftingResults, new SOUND[] {SOUND.metal_ding4, SOUND.metal_ding7, SOUND.metal_dong4, SOUND.SEE_18_41_Death_Planet_Muhrbeck_669044, SOUND.SEE_18_42_Reaction_Twist_Muhrbeck_669045_slamonly, SOUND.SwordShing52});
 		_soundfolders.Add (SOUND_FOLDER.EliteAttack, new SOUND[] {SOUND.yhah1_low_slow});
 		_soundfolders.Add (SOUND_FOLDER.EliteDeath, new SOUND[] {SOUND.eeeehhhn1_low, SOUND.haweerr1_low_distance});
 		_soundfolders.Add (SOUND_FOLDER.EliteHurt, new SOUND[] {SOUND.hit_hard_wet, SOUND.hit_wet, SOUND.hit_wet2});
@@ -929,6 +933,7 @@ public partial class WMManifest {
 		_sprites.Add (SPRITE.button_special_battalion, new SpriteIndex ("Sprites/TexturePacker/fighting/export/fighting_5", 5));
 		_sprites.Add (SPRITE.fighting_bucket_1, new SpriteIndex ("Sprites/TexturePacker/fighting/export/fighting_5", 6));
 		_sprites.Add (SPRITE.fighting_pounch_1, new SpriteIndex ("Sprites/TexturePacker/fighting/export/fighting_5", 7));
+		_sprites.Add (SPRITE.particle_hit_spark_01, new SpriteIndex ("Sprites/TexturePacker/fighting/export/fighting_5", 8));
 		_sprites.Add (SPRITE.RenleMexLOGO, new SpriteIndex ("Sprites/TexturePacker/splash/export/splash_0", 0));
 		_sprites.Add (SPRITE.logo_maa_frame, new SpriteIndex ("Sprites/TexturePacker/splash/export/splash_0", 1));
 		_sprites.Add (SPRITE.logo_maa_text, new SpriteIndex ("Sprites/TexturePacker/splash/export/splash_0", 2));
@@ -1124,6 +1129,7 @@ public partial class WMManifest {
 		_sprites.Add (SPRITE.scenario_select_icon_shogun, new SpriteIndex ("Sprites/TexturePacker/ui/export/ui_8", 24));
 		_sprites.Add (SPRITE.weapon_info_class_blue, new SpriteIndex ("Sprites/TexturePacker/ui/export/ui_8", 27));
 		_sprites.Add (SPRITE.weapon_lore_unselected, new SpriteIndex ("Sprites/TexturePacker/ui/export/ui_8", 28));
+		_sprites.Add (SPRITE.weapon_stats_unselected, new SpriteIndex ("Sprites/TexturePacker/ui/export/ui_8", 29));
 		_sprites.Add (SPRITE.award_icon_family_honor_1, new SpriteIndex ("Sprites/TexturePacker/ui/export/ui_9", 0));
 		_sprites.Add (SPRITE.award_icon_glory_crusade_1, new SpriteIndex ("Sprites/TexturePacker/ui/export/ui_9", 1));
 		_sprites.Add (SPRITE.award_icon_glory_germania_1, new SpriteIndex ("Sprites/TexturePacker/ui/export/ui_9", 2));

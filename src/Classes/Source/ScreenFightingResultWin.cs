@@ -899,11 +899,11 @@ public class ScreenFightingResultWin : ScreenFightingResult
 
 		switch( pInput )
 		{
-		case INPUT_TYPE.WM_TOUCH:
+		case INPUT_TYPE.MOUSE:
 			{
 				switch( pPhase )
 				{
-				case INPUT_PHASE.BEGAN:
+				case INPUT_PHASE.DOWN:
 					{
 						switch( _resultState )
 						{

@@ -5,6 +5,10 @@ public class DisplaySwipeHelp : DisplayBase
     private static float _BUTTON_POS_TOP = -105f;
     private static float _BUTTON_POS_BOT = 110f;
 
+    public DisplaySwipeHelp(WMTweener pTween, float pX, float pY, float pZ) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplaySwipeHelp", pX, pY, pZ)
+    {
+    }
+
     public override void dispose()
     {
         base.dispose();

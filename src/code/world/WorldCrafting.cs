@@ -257,7 +257,7 @@ public class WorldCrafting : World {
 
     private void _sendStationQueue(WMEvent pEvent)
     {
-        WMCloud.instance.dispatcher.dispatchEvent(WMEvent.EventWithKeysAndObjects(EVENT.CRAFTING_TRANSITION_SCREEN_DONE, new object[]
+        WMCloud.instance.dispatcher.dispatchEvent(WMEvent.EventWithKeysAndObjects(EVENT.CRAFTING_QUEUE_READY, new object[]
             {
                 new WMDictionary<string, object>
                 {

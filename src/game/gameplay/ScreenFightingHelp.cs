@@ -60,7 +60,7 @@ public class ScreenFightingHelp:ScreenHelp
 															-5));
 		
 		_messageBox.addElement<Element>(new Element(ASSET.NONE,
-													SPRITE.chain,
+													SPRITE.ui_level_start_chain,
 													"Element",
 													-(_messageBox.sprite.bounds.size.x * 0.5f) + 35,
 													0,
@@ -71,7 +71,7 @@ public class ScreenFightingHelp:ScreenHelp
 													-1.35f));
 		
 		_messageBox.addElement<Element>(new Element(ASSET.NONE,
-													SPRITE.chain,
+													SPRITE.ui_level_start_chain,
 													"Element",
 													(_messageBox.sprite.bounds.size.x * 0.5f) - 35,
 													0,
@@ -354,7 +354,7 @@ public class ScreenFightingHelp:ScreenHelp
 					 false,
 					 EASE.EASE_IN)
 		
-					.onComplete(_onCloseComplete);
+					.onComplete(() => _onCloseComplete());
 		
 		WMCloud.instance.sound.playClip(SOUND.maa_sfx_chain_out, 0.15f, true, false, false, 1f);
 	}

@@ -660,7 +660,7 @@ class Player : Character
 			}
 		}
 
-		WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.PLAYER_ATTACK_HIT, new WMDictionary<string, object> { { "player", true }, {"flight", _lastAttackFlight} }));
+		WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.ATTACK_HIT, new WMDictionary<string, object> { { "player", true }, {"flight", _lastAttackFlight} }));
 		ConstantsEvent.spawnWorldFightingParticle(TYPE_PARTICLE.HIT, sprite, anim, _attackbox.bounds.max.x+25, -110, -150, 1, 0, flipY);
 		_tween.timer(0.05f, 0f).onComplete(()=>
 			{

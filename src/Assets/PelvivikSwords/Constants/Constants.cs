@@ -41,12 +41,12 @@ public class ConstantsApp
     public static string WORLD_5 = "Stronghold";
 
     public static string BATTALION_ATTACKS = "battalian_attacks";
-    public static string BATTALION_ATTACKS_5 = "battalian_attacks_5";
-    public static string BATTALION_ATTACKS_12 = "battalian_attacks_12";
-    public static string BATTALION_ATTACKS_INFINITE = "battalian_attacks_infinite";
+    public const string BATTALION_ATTACKS_5 = "battalian_attacks_5";
+    public const string BATTALION_ATTACKS_12 = "battalian_attacks_12";
+    public const string BATTALION_ATTACKS_INFINITE = "battalian_attacks_infinite";
 
-    public static string IAP_WHISKER = "whisker";
-    public static string IAP_DARK_LORD = "dark_lords_mace";
+    public const string IAP_WHISKER = "whisker";
+    public const string IAP_DARK_LORD = "dark_lords_mace";
 
     public static int NUM_ACHIEVEMENTS = 14;
 

@@ -46,7 +46,7 @@ public class ConstantsPool : MonoBehaviour
 
 	// initialize
 	public void init() {
-		_cache.processFill();
+		_cache.processFill(0);
 	}
 
 	private CacheManager _cache;

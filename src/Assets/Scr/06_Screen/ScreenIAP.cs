@@ -84,7 +84,7 @@ public class ScreenIAP : ScreenBase
 			// BUTTON - QUIT
 			ButtonBase btn;
 
-			_addCursorButton(btn = _tray.addElement<ButtonBase>(new ButtonBase(_tween, SPRITE.button_hexagon_small_blank, string.Empty, -ConstantsApp.STAGE_CENTER_X + 85f, -ConstantsApp.STAGE_CENTER_Y + 85f, SOUND.metal_sword_hone3)), false, -130, 0);
+			_addCursorButton(btn = _tray.addElement<ButtonBase>(new ButtonBase(_tween, SPRITE.button_hexagon_small_blank, string.Empty, -ConstantsApp.STAGE_CENTER_X + 85f, -ConstantsApp.STAGE_CENTER_Y + 85f, clickNoise: SOUND.metal_sword_hone3)), false, -130, 0);
 			btn.addElement<Element>(new Element(ASSET.NONE, SPRITE.button_icon_home));
 			btn.dispatcher.addEventListener(EVENT.BUTTON_CLICK, _onBtnQuitClicked);
 
@@ -137,7 +137,7 @@ public class ScreenIAP : ScreenBase
 
 
 
-				btn = _specialOptions[i].addElement<ButtonBase>(new ButtonBase(_tween, SPRITE.iap_button_price, string.Empty, 0f, 250f, SOUND.metal_sword_hone3));
+				btn = _specialOptions[i].addElement<ButtonBase>(new ButtonBase(_tween, SPRITE.iap_button_price, string.Empty, 0f, 250f, clickNoise: SOUND.metal_sword_hone3));
 				TextLocalized buttonText = btn.addElement<TextLocalized>(new TextLocalized("special_price_" + i, FONT.NONE, TextAnchor.MiddleCenter, 0, 0f, 0, 0, 5, -1));
 				btn.addDispatchData("button_id", (IAP) i);
 
@@ -213,7 +213,7 @@ public class ScreenIAP : ScreenBase
 				{
 					tempAlpha = 0f;
 				}
-				_tween.tween(_specialOptions[j], 0.5f, new Dictionary<string, float> {{"x", (-_ITEM_SPACING + (_ITEM_SPACING*j))}, {"alpha", tempAlpha}}, false, WMEase.EASE_BUMP_OUT, 0);
+				_tween.tween(_specialOptions[j], 0.5f, new Dictionary<string, float> {{"x", (-_ITEM_SPACING + (_ITEM_SPACING*j))}, {"alpha", tempAlpha}}, false, EASE.EASE_BUMP_OUT, 0);
 			}
 
 
@@ -505,12 +505,12 @@ public class ScreenIAP : ScreenBase
 		//============================================================
 		private void _alphaTextOut()
 		{
-			_tween.tween(_achievementText, 0.25f, new Dictionary<string, float> {{"alpha", 0}}, true, WMEase.EASE_OUT);
+			_tween.tween(_achievementText, 0.25f, new Dictionary<string, float> {{"alpha", 0}}, true, EASE.EASE_OUT);
 		}
 		
 		private void _alphaTextIn()
 		{
-			_tween.tween(_achievementText, 0.25f, new Dictionary<string, float> {{"alpha", 1}}, true, WMEase.EASE_IN);
+			_tween.tween(_achievementText, 0.25f, new Dictionary<string, float> {{"alpha", 1}}, true, EASE.EASE_IN);
 		}
 		
 		//============================================================
@@ -524,7 +524,7 @@ public class ScreenIAP : ScreenBase
 			
 			switch (pInput)
 			{
-				case INPUT_TYPE.POINTER_1:
+				case INPUT_TYPE.MOUSE:
 
 				switch(pPhase)
 				{

@@ -9,5 +9,6 @@ public enum ANIM
 	Particle_swing_hitround,
 	Particle_swing_hitcircleblue,
 	Particle_swing_hitjab,
+	Particle_hit_animated_10,
 	wrap_seq_anim_wrap
 }

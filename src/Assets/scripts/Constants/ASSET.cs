@@ -212,6 +212,7 @@ public enum ASSET
 	qte_slash_normal_1,
 	qte_slash_skull_1,
 	qte_slash_water_1,
+	Smoke_Collsion,
 	ui_button_tap_spark_1,
 	Loader_shine,
 	Main_menu_fire,

@@ -289,7 +289,7 @@ public class World
 			
 				switch(input)
 				{
-					case INPUT_TYPE.MOUSER:
+					case INPUT_TYPE.MOUSE:
 					
 						switch(phase)
 						{
@@ -415,7 +415,7 @@ public class World
 	{
 		switch(input)
 		{
-			case INPUT_TYPE.MOUSER:
+			case INPUT_TYPE.MOUSE:
 			
 				if (pointer.id != "def")
 				{
@@ -609,7 +609,7 @@ public class World
 	{
 		switch(input)
 		{
-			case INPUT_TYPE.MOUSER:
+			case INPUT_TYPE.MOUSE:
 			
 				if (pointer.id != "def")
 				{

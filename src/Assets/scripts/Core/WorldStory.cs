@@ -126,7 +126,7 @@ public class WorldStory : World
 		
 		switch(pInput)
 		{
-			case INPUT_TYPE.MOUSER:
+			case INPUT_TYPE.MOUSE:
 				switch(pPhase)
 				{
 					case INPUT_PHASE.DOWN:

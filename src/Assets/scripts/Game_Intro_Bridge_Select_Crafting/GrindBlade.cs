@@ -19,6 +19,24 @@ class GrindBlade: Element
 
 	private float _initY;
 
+	public GrindBlade(WMTweener pTween, float pOffsetX, float pX, float pY, float pZ) : base(ASSET.NONE, SPRITE.NONE, "GrindBlade", pX, pY, pZ)
+	{
+		_tween = pTween;
+		_offsetX = pOffsetX;
+		_initY = pY;
+		_bladeState = GrindBladeState.IDLE;
+		_leftEdge = _offsetX;
+		_rightEdge = _offsetX + ConstantsApp.STAGE_WIDTH;
+		_minRotZ = 10f;
+		_maxRotZ = -10f;
+		string tName = "grind_" + SaveData.savedGame.currWeapon.type.ToString().ToLower() + "_1_";
+		_container = addElement<Element>(new Element(ASSET.NONE, (SPRITE)System.Enum.Parse(typeof(SPRITE), tName + 0)));
+		_top = _container.addElement<Element>(new Element(ASSET.NONE, (SPRITE)System.Enum.Parse(typeof(SPRITE), tName + 1), "Element", 0, 0, -1));
+		_grindSpots = new Element[5];
+		for (int i = 0; i < _grindSpots.Length; i++)
+			_grindSpots[i] = _container.addElement<Element>(new Element(ASSET.NONE, (SPRITE)System.Enum.Parse(typeof(SPRITE), tName + (6 + i)), "Element", 0, 0, -2));
+	}
+
 	public void resetGrindSpots()
 	{
 		for(int i = 0; i < _grindSpots.Length; i++)

@@ -208,7 +208,7 @@ class TapCircle: Element
 
 		WMCloud.instance.dispatcher.dispatchEvent(
 			WMEvent.EventWithKeysAndObjects(
-				EVENT.TUTORIAL_TAPCIRCLE, 
+				EVENT.HAMMER_TAP, 
 				new WMDictionary<string, object>() { 
 					{"hit", true}, 
 					{"dontTap", _dontTap},
@@ -265,7 +265,7 @@ class TapCircle: Element
 
 		WMCloud.instance.dispatcher.dispatchEvent(
 			WMEvent.EventWithKeysAndObjects(
-				EVENT.TUTORIAL_TAPCIRCLE, 
+				EVENT.HAMMER_TAP, 
 				new WMDictionary<string, object>() { 
 					{"hit", false}, 
 					{"dontTap", _dontTap},

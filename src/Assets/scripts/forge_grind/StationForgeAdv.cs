@@ -1,4 +1,3 @@
-using FHSDK;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;

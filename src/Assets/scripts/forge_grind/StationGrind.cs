@@ -1,4 +1,3 @@
-using FHSDK;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -193,7 +192,7 @@ internal class StationGrind : Station
 					particleSystem.enableEmission = true;
 				}
 			}
-			else if (grindSparksType == GrindSparksType.GOLD)
+			else if (grindSparksType == GrindSparksType.YELLOW)
 			{
 				foreach (ParticleSystem particleSystem in this._sparksGood.particles)
 				{
@@ -239,7 +238,7 @@ internal class StationGrind : Station
 					particleSystem.enableEmission = false;
 				}
 			}
-			if (grindSparksType == GrindSparksType.GOLD)
+			if (grindSparksType == GrindSparksType.YELLOW)
 			{
 				this._weaponOffset.x = -5f + WMCloud.instance.random.getRandomFloat(0f, 1f, string.Empty) * 10f;
 				this._weaponOffset.y = -5f + WMCloud.instance.random.getRandomFloat(0f, 1f, string.Empty) * 10f;
@@ -447,7 +446,7 @@ internal class StationGrind : Station
 		{
 			return;
 		}
-		WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.ERROR_MSG, new WMDictionary<string, object>
+		WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.SET_CRAFTING_DEBUG_TEXT, new WMDictionary<string, object>
 		{
 			{
 				"text",
@@ -458,7 +457,7 @@ internal class StationGrind : Station
 		{
 			return;
 		}
-		if (pInput == INPUT_TYPE.TOUCH)
+		if (pInput == INPUT_TYPE.MOUSE)
 		{
 			switch (pPhase)
 			{
@@ -496,7 +495,7 @@ internal class StationGrind : Station
 
 	private void _updateBlade()
 	{
-		if (this._blade.getBladeState() != GrindState.IDLE)
+		if (this._blade.getBladeState() != GrindBladeState.IDLE)
 		{
 			return;
 		}

@@ -1,4 +1,3 @@
-using FHSDK;
 using System.Runtime.CompilerServices;
 
 internal class StationGrindAdv : StationGrind

@@ -267,7 +267,7 @@ public class ScreenFightingHud : ScreenBase
 		_clickTray				= _elementManager.addElement(new TextLocalized(clickString, FONT.Avenir_White, TextAnchor.MiddleCenter, 0, 0.0f, 0, 0, 0, -100, 0.0f, 0.0f, 0.0f, 0.25f, 0, 0, 0, string.Empty)) as TextLocalized;
 		WMTweenUtils.recursiveFadeOut(_clickTray, _tween, 1.0f);
 		
-		if (SaveData.savedGame.controls == ControlType.Controls1) {
+		if (SaveData.savedGame.controls == ControlType.Swipe) {
 			_pauseTutorial		= _elementManager.addElement(new TextLocalized("tutorial_high_swipes", FONT.NONE, TextAnchor.MiddleCenter, 0, 0f, 550, 0, 0, -20, 0.0f, 0.0f, 0.0f, 1.0f, 0, 0, 0, string.Empty)) as TextLocalized;
 		}
 		else {
@@ -346,12 +346,12 @@ public class ScreenFightingHud : ScreenBase
 
 		if (_pauseButton != null)
 		{
-			_addCursorButton(_pauseButton, isInitialButton:true,offsetX:-130f);
+			_addCursorButton(_pauseButton, pSetDefault:true,offsetX:-130f);
 		}
 
 		if (_counterButton != null)
 		{
-			_addCursorButton(_counterButton, isInitialButton:true,offsetX:-130f);
+			_addCursorButton(_counterButton, pSetDefault:true,offsetX:-130f);
 		}
 
 		_initializeCursorIndex();
@@ -486,7 +486,7 @@ public class ScreenFightingHud : ScreenBase
 			return;
 
 		if (SaveData.savedGame.tutorialNuke)
-			WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.OPEN_TUTORIAL_POPUP, new WMDictionary<string, object>{{"tutorial", (int)TUTORIAL.NUKE}}));
+			WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.HELP_PAUSE, new WMDictionary<string, object>{{"tutorial", (int)TUTORIAL.NUKE}}));
 		else
 		{
 			WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.DO_NUKE));
@@ -1546,7 +1546,7 @@ public class ScreenFightingHud : ScreenBase
 		switch(pInput)
 		{
 			case INPUT_TYPE.CONFIRM:
-				if (pPhase == INPUT_PHASE.BEGIN)
+				if (pPhase == INPUT_PHASE.DOWN)
 				{
 					if (_flagLocked)
 					{
@@ -1575,14 +1575,14 @@ public class ScreenFightingHud : ScreenBase
 				break;
 
 			case INPUT_TYPE.ESC:
-			if (pPhase == INPUT_PHASE.BEGIN)
+			if (pPhase == INPUT_PHASE.DOWN)
 			{
 				_onEventPauseClick(null);
 			}
 			break;
 				
 			case INPUT_TYPE.MOUSE:
-				if (pPhase == INPUT_PHASE.BEGIN && _flagLocked)
+				if (pPhase == INPUT_PHASE.DOWN && _flagLocked)
 				{
 					WMCloud.instance.dispatcher.dispatchEvent(new WMEvent(EVENT.INPUT_UNLOCK));
 					

@@ -83,7 +83,7 @@ public class ScreenDropdownMessageBase : ScreenBase
 	        { 
 	        	{ "y", 0 },
 	        	{ "rotation", 0 }
-	        }, false, EASE.EASE_IN).onComplete(_onOpenComplete);
+	        }, false, EASE.EASE_IN).onComplete(() => _onOpenComplete());
 	    }
 
 	    protected override void _closeScreen()
@@ -96,7 +96,7 @@ public class ScreenDropdownMessageBase : ScreenBase
 	        _tween.tween(_messageBox.pos, _TWEEN_TIME, new Dictionary<string, float> 
 	        { 
 	        	{ "y", -ConstantsApp.STAGE_CENTER_Y - 200 }
-	        }, false, EASE.EASE_IN).onComplete(_onCloseComplete);
+	        }, false, EASE.EASE_IN).onComplete(() => _onCloseComplete());
 	
 	        _tween.tween(_trans, _FADE_TIME, new Dictionary<string, float> 
 	        { 
@@ -136,11 +136,11 @@ public class ScreenDropdownMessageBase : ScreenBase
 	
 			switch (pInput)
 			{
-				case INPUT_TYPE.TAP:
+				case INPUT_TYPE.MOUSE:
 				{
 					switch (pPhase)
 					{
-						case INPUT_PHASE.BEGIN:
+						case INPUT_PHASE.DOWN:
 						{
 							ConstantsApp.dispatchFlowEvent(_closeEvent);
 							

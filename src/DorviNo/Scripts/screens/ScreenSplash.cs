@@ -122,7 +122,7 @@ public class ScreenSplash : ScreenBase
         }
         switch (pPhase)
         {
-            case INPUT_PHASE.ENDED:
+            case INPUT_PHASE.UP:
             switch (pInput)
             {
                 case INPUT_TYPE.ESC:

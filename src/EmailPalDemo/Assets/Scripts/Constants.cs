@@ -429,7 +429,9 @@ public enum SOUND {
 	maa_vo_story_2,
 	maa_vo_story_3,
 	maa_vo_story_4,
-	maa_vo_story_5
+	maa_vo_story_5,
+	wood_dign_1,
+	wood_sword_hit_1
 }
 
 public enum SOUND_FOLDER {

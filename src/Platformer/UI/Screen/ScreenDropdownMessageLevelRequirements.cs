@@ -49,7 +49,7 @@ public class ScreenDropdownMessageLevelRequirements : ScreenDropdownMessageBase
 			}
 		}
 		
-		if (SaveData.savedGame.currWeapon.type != levelDef.levelUnlockType && levelDef.levelUnlockType != TYPE_WEAPON.ANY)
+		if (SaveData.savedGame.currWeapon.type != levelDef.levelUnlockType && levelDef.levelUnlockType != TYPE_WEAPON.NONE)
 		{
 			type.setColor(1, 0, 0, 1);
 		}

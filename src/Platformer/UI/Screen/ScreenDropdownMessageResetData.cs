@@ -66,11 +66,11 @@ public class ScreenDropdownMessageResetData : ScreenDropdownMessageBase
 		
 		switch (pInput)
 		{
-			case INPUT_TYPE.TAP:
+			case INPUT_TYPE.MOUSE:
 			{
 				switch (pPhase)
 				{
-					case INPUT_PHASE.BEGIN:
+					case INPUT_PHASE.DOWN:
 					{
 						if (!_btnClose.containsInput)
 						{

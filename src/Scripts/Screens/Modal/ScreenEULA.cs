@@ -24,7 +24,7 @@ public class ScreenEULA : ScreenBase
         _tray.addElement(new TransitionBase(0, 0, elDepth: 10, useMask: false));
 
         _buttonClose = _tray.addElement(new ButtonBase(_tween, SPRITE.button_hexagon_small_blank, x: -ConstantsApp.STAGE_CENTER_X + 70, y: -ConstantsApp.STAGE_CENTER_Y + 70));
-        _buttonClose.addElement(new Element(spriteName: SPRITE.button_icon_back, z: -1));
+        _buttonClose.addElement(new Element(sprite: SPRITE.button_icon_back, z: -1));
         _buttonClose.dispatcher.addEventListener(EVENT.BUTTON_CLICK, _onButtonDoneClick);
         _buttonClose.addElement(new TextLocalized("back_button", y: -40));
         _buttonClose.buttonHitboxOffset.y = -50f;
@@ -72,7 +72,7 @@ public class ScreenEULA : ScreenBase
                     case INPUT_TYPE.ESC:
                         switch (pPhase)
                         {
-                            case INPUT_PHASE.RELEASE:
+                            case INPUT_PHASE.UP:
                                 ConstantsApp.dispatchFlowEvent(FLOW.EULA_CLOSE);
                                 return;
                         }

@@ -16,7 +16,7 @@ public class VirtualInput : Element
 	public const float EXTRA_SCALE = 1.00f;
 
 	WMRect 			_rect 		= null;
-	INPUT_TYPE 		_id			= INPUT_TYPE.DEFAULT;
+	INPUT_TYPE 		_id			= INPUT_TYPE.MOUSE;
 	bool 			_active		= false;
 	bool			_hasTouch	= false;
 	bool 			_enabled	= false;

@@ -22,6 +22,10 @@ public class DisplayAchievementPopup : DisplayBase
     private static float                                _CHAIN_HEIGHT                                   = 600f - 180f;
     private static float                                _CHAIN_SPACING                                  = 300f - 100f;
 
+    public DisplayAchievementPopup(WMTweener pTween, float pX, float pY) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayAchievementPopup", pX, pY)
+    {
+    }
+
     /// <summary>
     ///  INHERITED METHODS
     /// </summary>

@@ -2,6 +2,10 @@ using UnityEngine;
 
 public class ButtonFlag : ButtonBase
 {
+    public ButtonFlag(WMTweener pTween, float pX, float pY, float pZ, SPRITE pSprite) : base(pTween, pSprite, "ButtonFlag", pX, pY, pZ)
+    {
+    }
+
     /// <summary>
     ///  INHERITED METHODS
     /// </summary>

@@ -12,6 +12,12 @@ public class ButtonGameplay : ButtonBase
     private float _customWidth;
     private float _customHeight;
 
+    public ButtonGameplay(EVENT pEventOnDown, EVENT pEventOnUp, WMTweener pTween, float pX, float pY, float pZ, SPRITE pSprite) : base(pTween, pSprite, "ButtonGameplay", pX, pY, pZ)
+    {
+        _eventOnDown = pEventOnDown;
+        _eventOnUp = pEventOnUp;
+    }
+
     /// <summary>
     /// INHERITED METHODS
     /// </summary>

@@ -2,6 +2,10 @@ using UnityEngine;
 
 public class ButtonSoundToggle : ButtonBase
 {
+    public ButtonSoundToggle(WMTweener pTween, float pX, float pY, float pZ, SPRITE pSprite) : base(pTween, pSprite, "ButtonSoundToggle", pX, pY, pZ)
+    {
+    }
+
     /// <summary>
     ///  INHERITED METHODS
     /// </summary>

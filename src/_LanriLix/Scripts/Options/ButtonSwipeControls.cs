@@ -15,6 +15,10 @@ public class ButtonSwipeControls : DisplayBase
     private static float                                _LEFT_ARROW_X                                   = -140f;
     private static float                                _RIGHT_ARROW_X                                  = 150f;
 
+    public ButtonSwipeControls(WMTweener pTween, float pX, float pY, float pZ) : base(pTween, ASSET.NONE, SPRITE.NONE, "ButtonSwipeControls", pX, pY, pZ)
+    {
+    }
+
     /// <summary>
     /// INHERRITED METHODS
     /// </summary>

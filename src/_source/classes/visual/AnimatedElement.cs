@@ -14,7 +14,7 @@ public class AnimatedElement : Element
         if (this._animListener != null)
         {
             this._animListener.listenerComplete = new AnimationListener.AnimationEventListener(this._animationEventComplete);
-            this._animListener.listenerAttackHit = new AnimationListener.AnimationEventListener(() => this._animationEventAttackHit());
+            this._animListener.listenerAttackHit = new AnimationListener.AnimationAttackHitListener(this._animationEventAttackHit);
             this._animListener.listenerPause = new AnimationListener.AnimationEventListener(this._animationEventPause);
             this._animListener.listenerQTEComplete = new AnimationListener.AnimationEventListener(this._animationEventQTEComplete);
             this._animListener.listenerShake = new AnimationListener.AnimationEventListener(this._animationEventShake);

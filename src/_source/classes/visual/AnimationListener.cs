@@ -3,7 +3,7 @@ using UnityEngine;
 public class AnimationListener : MonoBehaviour
 {
     public AnimationEventListener listenerComplete;
-    public AnimationEventListener listenerAttackHit;
+    public AnimationAttackHitListener listenerAttackHit;
     public AnimationEventListener listenerPause;
     public AnimationEventListener listenerQTEComplete;
     public AnimationEventListener listenerShake;
@@ -20,7 +20,7 @@ public class AnimationListener : MonoBehaviour
     {
         if (this.listenerAttackHit != null)
         {
-            this.listenerAttackHit();
+            this.listenerAttackHit(pAnimEvent);
         }
     }
 
@@ -48,4 +48,5 @@ public class AnimationListener : MonoBehaviour
         }
     }
     public delegate void AnimationEventListener();
+    public delegate void AnimationAttackHitListener(AnimationEvent pAnimEvent);
 }

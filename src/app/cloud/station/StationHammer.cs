@@ -270,7 +270,7 @@ class StationHammer : Station {
 		_feedbackNeg.pos.toPoint(_currCircle.pos);
 
 		switch(pPhase) {
-			case INPUT_PHASE.ON: {
+			case INPUT_PHASE.DOWN: {
 				switch(pInput) {
 					case INPUT_TYPE.MOUSE: {
 						if (_currCircle != null && _currCircle.isActive && _tapTimer < 0 && _currCircle.hitbox.contains(p.x, p.y)) {

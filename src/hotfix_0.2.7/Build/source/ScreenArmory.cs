@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UTILS;
 
 public class ScreenArmory : ScreenBase
 {	
@@ -1341,7 +1340,7 @@ public class ScreenArmory : ScreenBase
         switch (pInput)
         {
 
-            case INPUT_TYPE.DOWN:
+            case INPUT_TYPE.MOUSE:
                 switch (pPhase)
                 {
                     case INPUT_PHASE.DOWN:

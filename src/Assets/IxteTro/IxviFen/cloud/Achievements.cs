@@ -26,9 +26,9 @@ public class AchievementManager {
 			achievement.id = "YOUR_GOOGLE_PLAY_ACHIEVEMENT_PREFIX"+this._getGooglePlayID((ACHIEVEMENT)i);
 			achievement.percentCompleted = (double)(SaveData.savedGame.achievements[key].percentCompleted);
 
-			if(!WMCloud.instance.achievements.ContainsKey(achievement.id)) {
+			if(!WMCloud.instance.achievements.ContainsKey(key)) {
 				Debug.Log("[AchievementManager] no data present so adding to array");
-				WMCloud.instance.achievements.Add(achievement.id, achievement);
+				WMCloud.instance.achievements.Add(key, achievement);
 			} else {
 				Debug.Log("[AchievementManager]  data present so editing");
 

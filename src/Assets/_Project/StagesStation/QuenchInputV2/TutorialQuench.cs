@@ -230,7 +230,7 @@ internal class TutorialQuench : StationQuench {
 				}
 			}
 
-			if (pInput == INPUT_TYPE.TOUCH) {
+			if (pInput == INPUT_TYPE.MOUSE) {
 				switch (pPhase) {
 				case INPUT_PHASE.UP:
 					_swiping = false;

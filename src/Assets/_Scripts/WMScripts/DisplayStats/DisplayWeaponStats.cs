@@ -81,6 +81,11 @@ public class DisplayWeaponStats : DisplayBase {
         }
     }
 
+    public DisplayWeaponStats(WMTweener pTween, float pX, float pY, float pZ, bool pShowExplanation) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayWeaponStats", pX, pY, pZ)
+    {
+        _explanationShowing = pShowExplanation;
+    }
+
     public override void dispose()
     {
         if(_caps != null)

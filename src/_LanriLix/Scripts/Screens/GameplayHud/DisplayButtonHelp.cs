@@ -9,6 +9,10 @@ public class DisplayButtonHelp : DisplayBase
     private static float _BUTTON_POS_TOP                    = -105f;
     private static float _BUTTON_POS_BOT                    = 110f;
 
+    public DisplayButtonHelp(WMTweener pTween, float pX, float pY, float pZ) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayButtonHelp", pX, pY, pZ)
+    {
+    }
+
     /// <summary>
     ///  INHERITED METHODS
     /// </summary>

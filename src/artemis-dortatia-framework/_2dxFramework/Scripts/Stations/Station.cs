@@ -143,7 +143,7 @@ public abstract class Station {
       WMCloud.instance.setInt(CLOUD.INT_WEAPON_QUALITY, (int)SCORE.NEGATIVE);
     }
 
-    WMCloud.instance.dispatcher.dispatchEvent(WMEvent.EventWithKeysAndObjects(EVENT.CHAIN_COMPLETE,  new WMDictionary<string, object>().Add("unitScore", _scoreUnit).Add("scoreUnitType", _scoreUnitType)));
+    WMCloud.instance.dispatcher.dispatchEvent(WMEvent.EventWithKeysAndObjects(EVENT.STATION_COMPLETE,  new WMDictionary<string, object>().Add("unitScore", _scoreUnit).Add("scoreUnitType", _scoreUnitType)));
 	}
 
 	/**

@@ -600,7 +600,7 @@ public class ScreenCraftingResult : ScreenBase {
 			}
 		}
 		switch(pInput) {
-			case INPUT_TYPE.ONE:
+			case INPUT_TYPE.MOUSE:
 				switch(pPhase) {
 					case INPUT_PHASE.DOWN:
 						_swipeStarted = true;

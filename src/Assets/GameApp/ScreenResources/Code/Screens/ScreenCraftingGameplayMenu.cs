@@ -41,7 +41,7 @@ public class ScreenCraftingGameplayMenu : ScreenGameplayMenu
         _gotInput = true;
 
         INPUT_TYPE type = pInput;
-        if (type != INPUT_TYPE.FOCUS)
+        if (type == INPUT_TYPE.MOUSE)
         {
             if (pPhase == INPUT_PHASE.DOWN)
             {

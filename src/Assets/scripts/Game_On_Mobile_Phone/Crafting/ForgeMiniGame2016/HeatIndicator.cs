@@ -42,7 +42,7 @@ class HeatIndicator: Element
 		_tweening = false;
 	}
 
-	public void  tweenBarDown(WMTweener _tween,float dur,float delay)
+	public void  tweenBarDown(WMTweener _tween,float dur,float delay = 0)
 	{
 		_tween.tween(_bar, dur, new Dictionary<string, float>() { {"scaleY", 0f} }, true, EASE.EASE, delay);
 		_tweening = true;

@@ -20,6 +20,10 @@ public class DisplayLevelStars : DisplayBase
     private static float _TIMER_DELAY = 0.15f;
 
 
+    public DisplayLevelStars(WMTweener pTween, float pX, float pY, float pZ) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayLevelStars", pX, pY, pZ)
+    {
+    }
+
     // dispose
 
     public override void dispose ()

@@ -34,6 +34,12 @@ public class DisplayLoader : DisplayBase
     private float _maxBarPercent;
 
 
+    public DisplayLoader(WMTweener pTween, float pX, float pY) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayLoader", pX, pY)
+    {
+        WMCloud.instance.dispatcher.addEventListener(EVENT.WORLD_LOAD_COMPLETE, _onWorldFinishedLoading);
+        _setLoadPhase(LOAD_PHASE.SCENE);
+    }
+
     // dispose
 
     public override void dispose ()

@@ -6,6 +6,12 @@ public class DisplayPurchaseableItem : DisplayBase {
     private int _itemIndex;
     private Element _itemImage;
 
+    public DisplayPurchaseableItem(WMTweener pTween, float pX, float pY, float pZ, int pItemIndex) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayPurchaseableItem", pX, pY, pZ)
+    {
+        _itemIndex = pItemIndex;
+        _addItemImage();
+    }
+
     public override void dispose()
     {
         base.dispose();

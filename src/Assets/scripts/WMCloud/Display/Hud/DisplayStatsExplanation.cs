@@ -10,6 +10,10 @@ public class DisplayStatsExplanation : DisplayBase {
 
 
 
+    public DisplayStatsExplanation(WMTweener pTween, float pX, float pY, float pZ) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayStatsExplanation", pX, pY, pZ)
+    {
+    }
+
     // dispose
 
     public override void dispose()

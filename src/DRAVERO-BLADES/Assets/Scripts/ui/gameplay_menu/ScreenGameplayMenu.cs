@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using WMCommon;
-using WMUtils;
 
 public class ScreenGameplayMenu : ScreenBase
 {
@@ -289,7 +287,7 @@ public class ScreenGameplayMenu : ScreenBase
 		{
 			{"y", -ConstantsApp.STAGE_HEIGHT},
 			{"rotation", -5},
-		}, true, EASE.EASE_IN).onComplete(_onCloseComplete);
+		}, true, EASE.EASE_IN).onComplete(() => _onCloseComplete());
 	}
 
 

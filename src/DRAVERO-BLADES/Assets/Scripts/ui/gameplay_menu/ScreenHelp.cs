@@ -1,5 +1,4 @@
 using UnityEngine;
-using WMCommon;
 
 
 public class ScreenHelp : ScreenBase

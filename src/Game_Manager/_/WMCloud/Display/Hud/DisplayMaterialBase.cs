@@ -16,6 +16,10 @@ public class DisplayMaterialBase : DisplayBase
 	protected int _material;
 
 
+	public DisplayMaterialBase(bool pIsInventory, WMTweener pTween, float pX, float pY, float pScale) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayMaterialBase", pX, pY, 0, 0, 0, 0, pScale)
+	{
+	}
+
 	// dispose
 
 	public override void dispose ()

@@ -11,6 +11,10 @@ public class DisplayOverworldEquippedWeaponStats : DisplayBase
 	
 	
 	
+	public DisplayOverworldEquippedWeaponStats(WMTweener pTween, float pX, float pY, float pZ) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayOverworldEquippedWeaponStats", pX, pY, pZ)
+	{
+	}
+
 	// dispose
 	
 	public override void dispose ()
@@ -27,6 +31,9 @@ public class DisplayOverworldEquippedWeaponStats : DisplayBase
 	protected override void _buildDisplay ()
 	{
 		_root.layer = 8;
+		_display = addElement<Element>(new Element(ASSET.NONE, SPRITE.level_lock_icon_1, "Element", 0, 0, -1));
+		_greenHighlight = addElement<Element>(new Element(ASSET.NONE, SPRITE.level_lock_icon_highlight).setColor(0, 1, 0, 0));
+		_redHighlight = addElement<Element>(new Element(ASSET.NONE, SPRITE.level_lock_icon_highlight).setColor(1, 0, 0, 0));
 	}
     public Element greenHighlight
     {

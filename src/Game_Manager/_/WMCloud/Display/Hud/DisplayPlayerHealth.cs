@@ -10,6 +10,10 @@ public class DisplayPlayerHealth : DisplayBase
     private int _maxHealth;
     private List<Element> _shieldPieces;
 
+    public DisplayPlayerHealth(WMTweener pTween, float pX, float pY) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayPlayerHealth", pX, pY)
+    {
+    }
+
     // display
 
     protected override void _buildDisplay ()

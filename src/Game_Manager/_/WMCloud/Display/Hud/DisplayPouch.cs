@@ -3,6 +3,10 @@ using UnityEngine;
 
 public class DisplayPouch : DisplayBase
 {
+	public DisplayPouch(WMTweener pTween, float pX, float pY, float pZ) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayPouch", pX, pY, pZ)
+	{
+	}
+
 	// display
 	
 	protected override void _buildDisplay ()

@@ -111,7 +111,7 @@ public class ScreenCredits : ScreenBase {
 	}
 
 	private ButtonBase AddBrandButton(string name, float xPos, WMEventDispatcher.EventDelegate dele, SPRITE brandLogo, float scaling=1f) {
-		ButtonBase btn = _text.addElement(new ButtonBase(_tween, brandLogo, string.Empty, xPos, _y, scaling: scaling));
+		ButtonBase btn = _text.addElement(new ButtonBase(_tween, brandLogo, string.Empty, xPos, _y, scale: scaling));
 		btn.setSortingLayer("UITop", true);
 		btn.setScale(btn.scaleX * ConstantsApp.STAGE_WIDTH / 1895.252f, btn.scaleY * ConstantsApp.STAGE_WIDTH / 1895.252f);
 		btn.dispatcher.addEventListener(EVENT.BUTTON_CLICK, dele);
@@ -148,7 +148,7 @@ public class ScreenCredits : ScreenBase {
 		
 		WMCloud.instance.setInt(CLOUD.INT_NEW_COINS, 0);
 		_buttonClose				= _tray.addElement(new ButtonBase(_tween, SPRITE.button_hexagon_small_blank, z:-1f, 
-			                             x:-ConstantsApp.STAGE_CENTER_X + 70f, y:-ConstantsApp.STAGE_CENTER_Y + 70f, click:SOUND.metal_sword_hone3));
+			                             x:-ConstantsApp.STAGE_CENTER_X + 70f, y:-ConstantsApp.STAGE_CENTER_Y + 70f, clickNoise:SOUND.metal_sword_hone3));
 		_buttonClose.addElement(new Element(ASSET.NONE, SPRITE.button_icon_back, z:-1f));
 		_buttonClose.dispatcher.addEventListener(EVENT.BUTTON_CLICK, _onButtonDoneClick);
 		
@@ -360,7 +360,7 @@ public class ScreenCredits : ScreenBase {
 						if(pointer.viewportAtZ(0f).x > -250f && pointer.viewportAtZ(0f).x < 250f && 
 						   pointer.viewportAtZ(0f).y > _names[_curNamesIndex].y - 45f && pointer.viewportAtZ(0f).y < _names[_curNamesIndex].y + 45f) {
 						_text.addElement(_names[_curNamesIndex].cutText(WMCloud.instance.random.getRandomFloat(0.2f, 0.8f), -_text.y + _names[_curNamesIndex].y));
-					   	_tray.addElement<ParticleBase>(ConstantsEvent.requestParticle(_tween, TYPE_PARTICLE.SLASH, SPRITE.attack_slash_2, y:(_names[_curNamesIndex].y - 18.75f), z:-1f, scale:particleScaleSlash, scaleY:particleScaleSlash, scaleX:particleScaleSlash, scale2:particleScaleSlash, endRotation:90f)).setSortingLayer("UITop", true);
+					   	_tray.addElement<ParticleBase>(ConstantsEvent.requestParticle(_tween, TYPE_PARTICLE.SLASH, SPRITE.attack_slash_2, pY:(_names[_curNamesIndex].y - 18.75f), pZ:-1f, pScale:particleScaleSlash, pScaleY:particleScaleSlash, pScaleX:particleScaleSlash, pScaleZ:particleScaleSlash, pRotZ:90f)).setSortingLayer("UITop", true);
 					   	_spawnParticles(1, 0f, _names[_curNamesIndex].y);
 					   	WMCloud.instance.modifyInt(CLOUD.INT_NEW_COINS, 4);
 						WMCloud.instance.sound.playClip(_cutSounds[WMCloud.instance.random.getRandomInt(0, 3)], priority:true, volume:1f);
@@ -442,7 +442,7 @@ public class ScreenCredits : ScreenBase {
 	// MISC
 	//
 	private void OnScrollComplete(params object[] pParams) {
-		_legalText						= new TextLocalized("legal_line_1", FONT.Avenir_White, TextAnchor.MiddleCenter, wrap:1500, y:_y + 210f, scale:0f);
+		_legalText						= new TextLocalized("legal_line_1", FONT.Avenir_White, TextAnchor.MiddleCenter, wordWrap:1500, y:_y + 210f, scale:0f);
 		_legalText.scale				= 0f;
 		_legalText.setMaxCharLength(500);
 		_legalText.setSortingLayer("UITop", true);
@@ -477,7 +477,7 @@ public class ScreenCredits : ScreenBase {
 					sprite			= SPRITE.material_titanium;
 					break;
 			}
-			ParticleBase particle	= _tray.addElement(ConstantsEvent.requestParticle(_tween, TYPE_PARTICLE.SHOWER, sprite, x:pX, y:pY, z:-1f, scale:particleScale, scaleX:particleScale, scaleY:particleScale, scale2:particleScale));
+			ParticleBase particle	= _tray.addElement(ConstantsEvent.requestParticle(_tween, TYPE_PARTICLE.SHOWER, sprite, pX:pX, pY:pY, pZ:-1f, pScale:particleScale, pScaleX:particleScale, pScaleY:particleScale, pScaleZ:particleScale));
 			particle.setSortingLayer("UITop", true);
 		}
 	}
@@ -505,15 +505,15 @@ public class ScreenCredits : ScreenBase {
 		int particleZ					= 4;
 		
 		for (int i = 0; i < num100; i++) {
-			ParticleBase particle		= _tray.addElement(ConstantsEvent.requestParticle(_tween, TYPE_PARTICLE.SHOWER, SPRITE.material_coin, x:-200f, y:50f, z:-(particleZ++), scale:(2.2f), scaleX:(2.2f), scaleY:(2.2f)));
+			ParticleBase particle		= _tray.addElement(ConstantsEvent.requestParticle(_tween, TYPE_PARTICLE.SHOWER, SPRITE.material_coin, pX:-200f, pY:50f, pZ:-(particleZ++), pScale:(2.2f), pScaleX:(2.2f), pScaleY:(2.2f)));
 			particle.setSortingLayer("UITop", true);
 		}
 		for (int i = 0; i < num10; i++) {
-			ParticleBase particle		= _tray.addElement(ConstantsEvent.requestParticle(_tween, TYPE_PARTICLE.SHOWER, SPRITE.material_coin, x:-200f, y:50f, z:-(particleZ++), scale:(1.75f), scaleX:(1.75f), scaleY:(1.75f)));
+			ParticleBase particle		= _tray.addElement(ConstantsEvent.requestParticle(_tween, TYPE_PARTICLE.SHOWER, SPRITE.material_coin, pX:-200f, pY:50f, pZ:-(particleZ++), pScale:(1.75f), pScaleX:(1.75f), pScaleY:(1.75f)));
 			particle.setSortingLayer("UITop", true);
 		}
 		for (int i = 0; i < coins; i++) {
-			ParticleBase particle		= _tray.addElement(ConstantsEvent.requestParticle(_tween, TYPE_PARTICLE.SHOWER, SPRITE.material_coin, x:-200f, y:50f, z:-(particleZ++), scale:1f, scaleX:1f, scaleY:1f));
+			ParticleBase particle		= _tray.addElement(ConstantsEvent.requestParticle(_tween, TYPE_PARTICLE.SHOWER, SPRITE.material_coin, pX:-200f, pY:50f, pZ:-(particleZ++), pScale:1f, pScaleX:1f, pScaleY:1f));
 			particle.setSortingLayer("UITop", true);
 		}
 		

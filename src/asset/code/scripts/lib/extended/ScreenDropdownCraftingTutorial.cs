@@ -7,7 +7,7 @@ public class ScreenDropdownCraftingTutorial : ScreenDropdownMessageBase {
 		_btnClose.pos.y					= 75f;
 		
 		_messageBox.addElement(new Element(ASSET.NONE, SPRITE.level_select_current_weapon_frame, y:-75f, z:1f, scale:0.65f));
-		_messageBox.addElement(new TextLocalized(WMCloud.instance.getString(CLOUD.STRING_CRAFTING_TUTORIAL), FONT.NONE, TextAnchor.MiddleCenter, wrap:450, y:-5f, z:-1f));
+		_messageBox.addElement(new TextLocalized(WMCloud.instance.getString(CLOUD.STRING_CRAFTING_TUTORIAL), FONT.NONE, TextAnchor.MiddleCenter, wordWrap:450, y:-5f, z:-1f));
 	}
 	
 	public override void dispose() {

@@ -250,7 +250,7 @@ public class ScreenLogos : ScreenBase
         }
         switch (pPhase)
         {
-            case INPUT_PHASE.BEGAN:
+            case INPUT_PHASE.DOWN:
             {
                 switch (pInput)
                 {

@@ -23,6 +23,10 @@ public class DisplayCombo : DisplayBase
 	private List<Element> _bars2;
 	private List<Element> _bars3;
 	
+	public DisplayCombo(WMTweener pTween, float pX, float pY) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayCombo", pX, pY)
+	{
+	}
+
 	protected override void _buildDisplay()
 	{
 		_root.layer = 8;

@@ -10,6 +10,10 @@ public class DisplayCraftingTimer : DisplayBase
 	
 	private TextElement _timeLeft;
 	
+	public DisplayCraftingTimer(WMTweener pTween, float pX, float pY) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayCraftingTimer", pX, pY)
+	{
+	}
+
 	protected override void _buildDisplay()
 	{
 		_root.layer = 8;

@@ -10,6 +10,10 @@ public class DisplayEnemyHealth : DisplayBase
 	private float _origY;
 	private Element _bar;
 	
+	public DisplayEnemyHealth(WMTweener pTween, float pX, float pY) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayEnemyHealth", pX, pY)
+	{
+	}
+
 	protected override void _buildDisplay()
 	{
 		isHidden = true;

@@ -12,6 +12,10 @@ public class DisplayFightingProgress : DisplayBase
 	private List<Element> _quarterMarkers;
 	private List<Element> _quarterHighlights;
 	
+	public DisplayFightingProgress(WMTweener pTween, float pX, float pY) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayFightingProgress", pX, pY)
+	{
+	}
+
 	protected override void _buildDisplay()
 	{
 		_root.layer = 8;

@@ -5,6 +5,10 @@ public class DisplayHeads : DisplayBase
 {
 	private float _origY;
 	
+	public DisplayHeads(WMTweener pTween, float pX, float pY, float pZ) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayHeads", pX, pY, pZ)
+	{
+	}
+
 	protected override void _buildDisplay()
 	{
 		_root.layer = 8;

@@ -87,7 +87,7 @@ internal class TutorialWrapAdv : StationWrapAdv
 
         switch (pInput)
         {
-            case INPUT_TYPE.TOUCH_1 :
+            case INPUT_TYPE.MOUSE :
                 switch (pPhase)
                 {
                     case INPUT_PHASE.DOWN :

@@ -709,7 +709,7 @@ private void _openLevelSelectScreen()
             button.addElement(new Element(ASSET.NONE, spr, "Element", 0, offset, -3f));
 
             List<DisplayOverworldEquippedWeaponStats>  reqBadges = new List<DisplayOverworldEquippedWeaponStats>();
-            if(thisLevel.levelUnlockType != WEAPON_TYPE.NONE)
+            if(thisLevel.levelUnlockType != TYPE_WEAPON.NONE)
             {
                 reqBadges.Add(button.addElement(new DisplayOverworldReqWeaponType(_tween, 0, 0, -5, thisLevel.levelUnlockType, 1.0f)));
                 if (thisLevel.levelUnlockType == SaveData.savedGame.currWeapon.type)
@@ -1073,7 +1073,7 @@ private void _checkLevelRequirements(LevelDef pLevel)
         _reqWeaponClass.redHighlight.alpha   = 1;
     }
 
-    if(pLevel.levelUnlockType == SaveData.savedGame.currWeapon.type || pLevel.levelUnlockType == WEAPON_TYPE.NONE)
+    if(pLevel.levelUnlockType == SaveData.savedGame.currWeapon.type || pLevel.levelUnlockType == TYPE_WEAPON.NONE)
     {
         _reqWeaponType.greenHighlight.alpha = 1;
     }

@@ -2404,7 +2404,7 @@ public class WorldFighting : World
                     }
                     
 					WMCloud.instance.dispatcher.dispatchEvent(
-						new WMEvent(EVENT.SPAWN_ELITE_QTE_FEEDBACK, 
+						new WMEvent(EVENT.SPAWN_QTE_EFFECT, 
 									new WMDictionary<string, object>{
 										{"prefab", (int)_qteResults[i].qteType},
 										{"type", tempName},
@@ -3258,13 +3258,13 @@ public class WorldFighting : World
                 switch (WMCloud.instance.random.getRandomInt(0, 2))
                 {
                     case 0:
-                        WMCloud.instance.sound.playClip(SOUND.jalvirel_actionapp_sfx_ice2, 0.5f, true, false, false, (0.85f +  (0.15f * UnityEngine.Random.value)));
+                        WMCloud.instance.sound.playClip(SOUND.milesfromtomorrowland_actionapp_sfx_ice2, 0.5f, true, false, false, (0.85f +  (0.15f * UnityEngine.Random.value)));
                         break;
                     case 1:
-                        WMCloud.instance.sound.playClip(SOUND.jalvirel_actionapp_sfx_ice3, 0.5f, true, false, false, (0.85f + (0.15f * UnityEngine.Random.value)));
+                        WMCloud.instance.sound.playClip(SOUND.milesfromtomorrowland_actionapp_sfx_ice3, 0.5f, true, false, false, (0.85f + (0.15f * UnityEngine.Random.value)));
                         break;
                     case 2:
-                        WMCloud.instance.sound.playClip(SOUND.jalvirel_actionapp_sfx_ice4, 0.35f, true, false, false, (0.65f + (0.3f * UnityEngine.Random.value)));
+                        WMCloud.instance.sound.playClip(SOUND.milesfromtomorrowland_actionapp_sfx_ice4, 0.35f, true, false, false, (0.65f + (0.3f * UnityEngine.Random.value)));
                         break;
                 }
                 // swoosh sounds

@@ -1,0 +1,4 @@
+public enum LAYER
+{
+	UI_TOP = 8
+}

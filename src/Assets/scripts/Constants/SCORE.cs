@@ -1,0 +1,7 @@
+public enum SCORE
+{
+	NEGATIVE,
+	BRONZE,
+	SILVER,
+	GOLD
+}

@@ -1,0 +1,12 @@
+public enum STATE_CHARACTER
+{
+	NONE,
+	IDLE,
+	PREPARE,
+	ATTACK,
+	COUNTER,
+	STUMBLE,
+	HIT,
+	DYING,
+	DEAD
+}

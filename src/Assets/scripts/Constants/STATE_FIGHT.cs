@@ -1,0 +1,8 @@
+public enum STATE_FIGHT
+{
+	LOADING,
+	START,
+	GAMEPLAY,
+	WIN,
+	LOSE
+}

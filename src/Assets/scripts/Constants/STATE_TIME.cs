@@ -1,0 +1,7 @@
+public enum STATE_TIME
+{
+	NORMAL,
+	PAUSED,
+	SLOW_ALL,
+	SLOW_ENEMY
+}

@@ -1,0 +1,4 @@
+public enum SUPPORTED_LANGUAGE
+{
+	ENGLISH
+}

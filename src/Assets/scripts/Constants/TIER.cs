@@ -1,0 +1,7 @@
+public enum TIER
+{
+	ONE = 1,
+	TWO,
+	THREE,
+	FOUR
+}

@@ -1,0 +1,8 @@
+public enum TYPE_ATTACK
+{
+	NONE,
+	HIGH,
+	LOW,
+	RIGHT,
+	COUNTER
+}

@@ -1,0 +1,11 @@
+public enum TYPE_ENEMY
+{
+	NONE,
+	HIGH,
+	LOW,
+	RIGHT,
+	SPEAR_COUNTER,
+	SHIELD_COUNTER,
+	ELITE,
+	BOSS
+}

@@ -1,0 +1,7 @@
+public enum TYPE_WEAPON
+{
+	NONE,
+	SWORD,
+	AXE,
+	SPEAR
+}

@@ -1,0 +1,8 @@
+public enum WEAPON_CLASS
+{
+	NONE,
+	COMMON,
+	UNCOMMON,
+	RARE,
+	LEGENDARY
+}

@@ -1,0 +1,5 @@
+public enum WORLD_STATE
+{
+	_STATE_INITIALIZING,
+	_STATE_GAMEPLAY
+}
