@@ -76,7 +76,8 @@ namespace UnityEngine
 		public TextAsset(string pText) { text = pText; }
 	}
 
-	/// <summary>Text files come from Resources/&lt;path&gt;.xml or .txt beside the assemblies; anything else is missing art, a blank placeholder.</summary>
+	/// <summary>Text files come from Resources/&lt;path&gt;.xml or .txt beside the assemblies; anything else is missing art, a blank placeholder.
+	/// A prefab's placeholder takes the tagged box colliders the scripts read from Resources/&lt;path&gt;.prefab when that file is there.</summary>
 	public static class Resources
 	{
 		public static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
@@ -85,6 +86,31 @@ namespace UnityEngine
 		public static T Load<T>(string pPath) where T : Object { return Load(pPath, typeof(T)) as T; }
 
 		/// <summary>The pieces of a sprite sheet are art and are not here: the sheet comes back empty.</summary>
+		/// <summary>Lines "NAME tag=TAG center=X,Y,Z size=X,Y,Z": a child of that name with a box collider of that centre and size.</summary>
+		private static void addColliders(GameObject pPrefab, string[] pLines)
+		{
+			foreach (string _line in pLines) {
+				string[] _words = _line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+				if (_words.Length == 0 || _words[0].StartsWith("#")) continue;
+				GameObject _child = new GameObject(_words[0]) { isPlaceholder = true };
+				Scene.objects.Remove(_child);
+				_child.transform.SetParent(pPrefab.transform, false);
+				BoxCollider _collider = _child.AddComponent<BoxCollider>();
+				foreach (string _word in _words) {
+					string[] _pair = _word.Split('=');
+					if (_pair[0] == "tag") _child.tag = _pair[1];
+					else if (_pair[0] == "center") _collider.center = vector(_pair[1]);
+					else if (_pair[0] == "size") _collider.size = vector(_pair[1]);
+				}
+			}
+		}
+
+		private static Vector3 vector(string pText)
+		{
+			string[] _parts = pText.Split(',');
+			return new Vector3(float.Parse(_parts[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(_parts[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(_parts[2], System.Globalization.CultureInfo.InvariantCulture));
+		}
+
 		public static T[] LoadAll<T>(string pPath) where T : Object { return new T[0]; }
 
 		public static Object Load(string pPath, Type pType)
@@ -98,6 +124,8 @@ namespace UnityEngine
 				GameObject _prefab = new GameObject(Path.GetFileName(pPath)) { isPlaceholder = true };
 				Scene.objects.Remove(_prefab);
 				_prefab.keptOnLoad = true;
+				string _structure = Path.Combine(root, pPath + ".prefab");
+				if (File.Exists(_structure)) addColliders(_prefab, File.ReadAllLines(_structure));
 				return _prefab;
 			}
 			Object _blank = (Object)Activator.CreateInstance(pType, true);
