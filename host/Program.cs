@@ -99,12 +99,20 @@ public static class Program
 		}
 	}
 
-	/// <summary>Each active object's name and screen position (through the UI camera), and the text of text meshes.</summary>
+	private static bool transparent(GameObject pObject)
+	{
+		SpriteRenderer[] _sprites = pObject.GetComponents<SpriteRenderer>();
+		tk2dTextMesh[] _texts = pObject.GetComponents<tk2dTextMesh>();
+		return (_sprites.Length > 0 && _sprites[0].color.a <= 0) || (_texts.Length > 0 && _texts[0].color.a <= 0);
+	}
+
+	/// <summary>Each active object's name and screen position (through the UI camera), and the text of text meshes;
+	/// an object drawn fully transparent is not seen, and not listed.</summary>
 	public static void printScene()
 	{
 		Camera _camera = GameObject.Find("UI Camera").GetComponent<Camera>();
 		foreach (GameObject _object in Scene.objects.ToArray()) {
-			if (!_object.activeInHierarchy) continue;
+			if (!_object.activeInHierarchy || transparent(_object)) continue;
 			Vector3 _screen = _camera.WorldToScreenPoint(_object.transform.position);
 			string _line = "  " + _object.name + " (" + Mathf.RoundToInt(_screen.x) + ", " + Mathf.RoundToInt(_screen.y) + ")";
 			tk2dTextMesh[] _texts = _object.GetComponents<tk2dTextMesh>();

@@ -86,7 +86,8 @@ namespace UnityEngine
 		public static T Load<T>(string pPath) where T : Object { return Load(pPath, typeof(T)) as T; }
 
 		/// <summary>The pieces of a sprite sheet are art and are not here: the sheet comes back empty.</summary>
-		/// <summary>Lines "NAME tag=TAG center=X,Y,Z size=X,Y,Z": a child of that name with a box collider of that centre and size.</summary>
+		/// <summary>Lines "NAME tag=TAG center=X,Y,Z size=X,Y,Z": a child of that name with a box collider of that centre and size;
+		/// a line without a size is a plain child (a named part the scripts look up).</summary>
 		private static void addColliders(GameObject pPrefab, string[] pLines)
 		{
 			foreach (string _line in pLines) {
@@ -95,11 +96,11 @@ namespace UnityEngine
 				GameObject _child = new GameObject(_words[0]) { isPlaceholder = true };
 				Scene.objects.Remove(_child);
 				_child.transform.SetParent(pPrefab.transform, false);
-				BoxCollider _collider = _child.AddComponent<BoxCollider>();
+				BoxCollider _collider = _line.Contains("size=") ? _child.AddComponent<BoxCollider>() : null;
 				foreach (string _word in _words) {
 					string[] _pair = _word.Split('=');
 					if (_pair[0] == "tag") _child.tag = _pair[1];
-					else if (_pair[0] == "center") _collider.center = vector(_pair[1]);
+					else if (_pair[0] == "center" && _collider != null) _collider.center = vector(_pair[1]);
 					else if (_pair[0] == "size") _collider.size = vector(_pair[1]);
 				}
 			}

@@ -42,7 +42,6 @@ namespace UnityEngine
 		public Component AddComponent(Type pType)
 		{
 			Component _component = (Component)Activator.CreateInstance(pType, true);
-			_component.name = name;
 			attach(_component);
 			if (_component is MonoBehaviour) EngineLoop.awake((MonoBehaviour)_component);
 			return _component;
@@ -140,6 +139,8 @@ namespace UnityEngine
 	{
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
+		/// <summary>As in Unity, a component's name is its object's.</summary>
+		public override string name { get { return gameObject == null ? base.name : gameObject.name; } set { if (gameObject == null) base.name = value; else gameObject.name = value; } }
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }

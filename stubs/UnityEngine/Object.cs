@@ -8,7 +8,7 @@ namespace UnityEngine
 		private string _name = "";
 		internal bool destroyed;
 
-		public string name { get { return _name; } set { _name = value; } }
+		public virtual string name { get { return _name; } set { _name = value; } }
 
 		public static implicit operator bool(Object pObject) { return !ReferenceEquals(pObject, null) && !pObject.destroyed; }
 

@@ -56,12 +56,17 @@ namespace UnityEngine
 		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
 
-		/// <summary>World bounds; a disabled collider's are empty, as in Unity.</summary>
+		/// <summary>World bounds: the box around the transformed box's eight corners; a disabled collider's are empty, as in Unity.</summary>
 		public override Bounds bounds {
 			get {
 				if (!enabled) return new Bounds(Vector3.zero, Vector3.zero);
-				Vector3 _scale = transform.lossyScale;
-				return new Bounds(transform.TransformPoint(center), new Vector3(Mathf.Abs(size.x * _scale.x), Mathf.Abs(size.y * _scale.y), Mathf.Abs(size.z * _scale.z)));
+				Vector3 _min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), _max = -_min;
+				for (int i = 0; i < 8; i++) {
+					Vector3 _corner = transform.TransformPoint(center + Vector3.Scale(size * 0.5f, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1)));
+					_min = new Vector3(Mathf.Min(_min.x, _corner.x), Mathf.Min(_min.y, _corner.y), Mathf.Min(_min.z, _corner.z));
+					_max = new Vector3(Mathf.Max(_max.x, _corner.x), Mathf.Max(_max.y, _corner.y), Mathf.Max(_max.z, _corner.z));
+				}
+				return new Bounds((_min + _max) * 0.5f, _max - _min);
 			}
 		}
 	}

@@ -31,7 +31,15 @@ namespace UnityEngine
 			if (pWorldPositionStays) { position = _position; rotation = _rotation; }
 		}
 
-		public Transform GetChild(int pIndex) { return children[pIndex]; }
+		/// <summary>A placeholder (missing art) holds a blank child at any index asked of it.</summary>
+		public Transform GetChild(int pIndex)
+		{
+			while (gameObject.isPlaceholder && children.Count <= pIndex) {
+				GameObject _blank = new GameObject("Child" + children.Count) { isPlaceholder = true };
+				_blank.transform.SetParent(this, false);
+			}
+			return children[pIndex];
+		}
 
 		public Transform Find(string pName)
 		{

@@ -74,6 +74,17 @@ public static class Play
 		frame();
 	}
 
+	/// <summary>A swipe as the host's command gives it: held down over five frames along the line, then let go.</summary>
+	public static void swipe(float pX1, float pY1, float pX2, float pY2)
+	{
+		for (int i = 0; i <= 4; i++) {
+			Input.feedMouse(new Vector3(pX1 + (pX2 - pX1) * i / 4f, pY1 + (pY2 - pY1) * i / 4f, 0), true);
+			frame();
+		}
+		Input.feedMouse(new Vector3(pX2, pY2, 0), false);
+		frame();
+	}
+
 	private class CloudDriver : MonoBehaviour
 	{
 		private void Update() { WMCloud.instance.update(Time.unscaledDeltaTime); }

@@ -230,9 +230,38 @@ class Enemy : Character
 		
 		WMCloud.instance.modifyInt(CLOUD.INT_LEVEL_KILLS, 1);
 		WMCloud.instance.modifyInt(CLOUD.INT_LEVEL_SCORE, ConstantsApp.SCORE_PER_ENEMY + WMCloud.instance.getInt(CLOUD.INT_COMBO_COUNT));
+		_dropMaterials();
 		
 		_dieSfx();
 		_enemyDeath(pFlight, WMCloud.instance.getInt(CLOUD.INT_COMBO_COUNT) / (float)ConstantsApp.MAX_COMBO);
+	}
+	
+	// the slain drop their pay into the pouch (shown by the HUD and the pause menu, kept by a won battle): coins as the
+	// kill scores and a piece of bronze; an elite adds iron, a general iron and steel. BONUS_COIN doubles the coins,
+	// BONUS_MAT the metals, BONUS_ELITES an elite's or a general's whole drop.
+	private void _dropMaterials()
+	{
+		bool tIsElite = _typeOrig == TYPE_ENEMY.ELITE || _typeOrig == TYPE_ENEMY.BOSS;
+		WEAPON_SPECIAL tSpecial = SaveData.savedGame.currWeapon.special;
+		int tMult = (tIsElite && tSpecial == WEAPON_SPECIAL.BONUS_ELITES) ? 2 : 1;
+		int tMetal = tMult * (tSpecial == WEAPON_SPECIAL.BONUS_MAT ? 2 : 1);
+		
+		_drop(CLOUD.INT_NEW_COINS, TYPE_PARTICLE.COIN, SPRITE.material_coin, (ConstantsApp.SCORE_PER_ENEMY + WMCloud.instance.getInt(CLOUD.INT_COMBO_COUNT)) * tMult * (tSpecial == WEAPON_SPECIAL.BONUS_COIN ? 2 : 1));
+		_drop(CLOUD.INT_NEW_BRONZE, TYPE_PARTICLE.BRONZE, SPRITE.material_bronze, tMetal);
+		if(tIsElite)
+		{
+			_drop(CLOUD.INT_NEW_IRON, TYPE_PARTICLE.IRON, SPRITE.material_iron, tMetal);
+		}
+		if(_typeOrig == TYPE_ENEMY.BOSS)
+		{
+			_drop(CLOUD.INT_NEW_STEEL, TYPE_PARTICLE.STEEL, SPRITE.material_titanium, tMetal);
+		}
+	}
+	
+	private void _drop(CLOUD pMaterial, TYPE_PARTICLE pType, SPRITE pSprite, int pAmount)
+	{
+		WMCloud.instance.modifyInt(pMaterial, pAmount);
+		ConstantsEvent.spawnWorldFightingParticle(pType, pSprite, pos.x, pos.y - 100);
 	}
 	
 	protected virtual void _dieSfx()

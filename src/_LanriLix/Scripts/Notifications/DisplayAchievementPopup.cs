@@ -14,7 +14,7 @@ public class DisplayAchievementPopup : DisplayBase
     private Element                                     _achievementImage;
 
     private float                                       _openTimer;
-    private float                                       _OPEN_TIMER;
+    private float                                       _OPEN_TIMER = 3f;
     private bool                                        _closed;
 
     private static float                                _FADE_TIME                                      = .15f;
@@ -42,6 +42,8 @@ public class DisplayAchievementPopup : DisplayBase
         _messageBox            = _tray.addElement<Element>(new Element(ASSET.NONE, SPRITE.level_select_current_weapon_frame, "Element", 0f, -ConstantsApp.STAGE_CENTER_Y - 200f, -5f, 0f, 0f, 0f, ConstantsApp.STAGE_WIDTH / 1024f, 0f, 0f, 0f));
         _messageBox.addElement<Element>(new Element(ASSET.NONE, SPRITE.ui_level_start_chain, "Element", -_CHAIN_SPACING, -_CHAIN_HEIGHT, 1f, 0f, 0f, 90f, 1f, 0f, 0f, 0f));
         _messageBox.addElement<Element>(new Element(ASSET.NONE, SPRITE.ui_level_start_chain, "Element", _CHAIN_SPACING, -_CHAIN_HEIGHT, 1f, 0f, 0f, 90f, 1f, 0f, 0f, 0f));
+        _achievementImage       = _messageBox.addElement<Element>(new Element(ASSET.NONE, AchievementManager.instance.getCompleteAsset((ACHIEVEMENT)WMCloud.instance.getInt(CLOUD.INT_LAST_ACHIEVEMENT)), "Element", 0f, -40f, -1f));
+        _textBox                = _messageBox.addElement<TextLocalized>(new TextLocalized("achievement_" + WMCloud.instance.getInt(CLOUD.INT_LAST_ACHIEVEMENT), FONT.NONE, TextAnchor.MiddleCenter, 0, 0f, 450, 0f, 60f, -1f));
 
 		_tray.setSortingLayer("UITop", true);
     }
@@ -74,6 +76,7 @@ public class DisplayAchievementPopup : DisplayBase
 
         _achievementImage.setSprite(AchievementManager.instance.getCompleteAsset(
             (ACHIEVEMENT)WMCloud.instance.getInt(CLOUD.INT_LAST_ACHIEVEMENT)));
+        _textBox.setText("achievement_" + WMCloud.instance.getInt(CLOUD.INT_LAST_ACHIEVEMENT));
     }
 
     /// <summary>
