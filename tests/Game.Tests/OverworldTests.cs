@@ -6,9 +6,13 @@ using Xunit;
 public class OverworldTests
 {
 	[Fact]
-	public void aFirstPlayGoesFromTheStoryIntroIntoTheFirstFight()
+	public void aFirstPlayRunsTheStoryIntoTheFirstFightWhoseWinEndsTheFirstPlay()
 	{
-		string _output = Play.host(Play.newData(), "wait 10", "tap 512 384", "wait 5", "scene", "tap 512 384", "wait 12", "scene");
+		string _data = Play.newData();
+		// the first fight's tutorials ask for high, low and forward in turn; the clips' hits come by `event`
+		const string _WIN = "tap 512 384\nwait 4\nkey UpArrow\nwait 0.3\nevent AnimationAttackHit\nwait 3\nkey DownArrow\nwait 0.3\nevent AnimationAttackHit"
+			+ "\nwait 3.5\nkey RightArrow\nwait 0.3\nevent AnimationAttackHit\nwait 30\ntap 512 384\nwait 3";
+		string _output = Play.host(_data, "wait 10", "tap 512 384", "wait 5", "scene", "tap 512 384", "wait 12", "scene", _WIN);
 		string _story = Play.after(_output, "wait 5");
 		Assert.Contains("ElementManager STORY_HUD", _story);
 		Assert.Contains("\"My father was the finest blacksmith in all the land.\"", _story);
@@ -16,6 +20,8 @@ public class OverworldTests
 		string _fight = Play.after(_output, "wait 12");
 		Assert.Contains("ElementManager FIGHTING_HUD", _fight);
 		Assert.DoesNotContain("ElementManager STORY_HUD", _fight);
+		Assert.Contains("LevelFinish Level=0-1", _fight);
+		Assert.Contains("ElementManager MAIN_MENU", Play.after(Play.host(_data, "wait 10", "scene"), "wait 10"));
 	}
 
 	[Fact]
@@ -42,5 +48,16 @@ public class OverworldTests
 		Assert.Contains("\"or higher\"", _refused);
 		Assert.DoesNotContain("ElementManager LOADING", _refused);
 		Assert.DoesNotContain("[World]()", _output);
+	}
+
+	[Fact]
+	public void aLevelRefusesAWeaponOfAnotherTypeOrALowerClassAndTakesAHigherOne()
+	{
+		Play.savedGame();
+		LevelDef _level = SaveData.savedGame.levels[2][4]; // Crusade 4: an uncommon axe of tier 2
+		Assert.True(_level.checkLevelRequirements(TYPE_WEAPON.AXE, WEAPON_CLASS.UNCOMMON, 2));
+		Assert.True(_level.checkLevelRequirements(TYPE_WEAPON.AXE, WEAPON_CLASS.LEGENDARY, 4));
+		Assert.False(_level.checkLevelRequirements(TYPE_WEAPON.SWORD, WEAPON_CLASS.UNCOMMON, 2));
+		Assert.False(_level.checkLevelRequirements(TYPE_WEAPON.AXE, WEAPON_CLASS.COMMON, 2));
 	}
 }

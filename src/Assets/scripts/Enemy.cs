@@ -204,10 +204,13 @@ class Enemy : Character
 		setState(STATE_CHARACTER.STUMBLE);
 	}
 	
+	// a blow takes off the weapon's power: Elite gives an elite or a general health for so many blows of it (a soldier's
+	// one point goes at any blow)
 	public override void takeDamage(WMPoint pFlight = null, string pEnemy = "")
 	{
 		if(!_isAlive) return;
 		
+		_health -= Mathf.Max(SaveData.savedGame.currWeapon.getPower(), 1) - 1;
 		base.takeDamage(pFlight, pEnemy);
 		
 		if(_isAlive)

@@ -117,6 +117,8 @@ public class ScreenCraftingHud : ScreenBase
 	{
 		if (_spinButton != null) return;
 		_spinButton = _elementManager.addElement(new ButtonBase(_tween, SPRITE.button_round_large_wheel_spin, string.Empty, ConstantsApp.STAGE_CENTER_X - 120, ConstantsApp.STAGE_CENTER_Y - 120, -3, 0, 0, 0, 1, 0, 0, 0, false, SOUND.NONE));
+		// added while the loading screen may still lie over the HUD (the HUD then sits deeper): placed again at its own depth
+		_spinButton.dirty = true;
 		// each press speeds the wheel up
 		_spinButton.dispatcher.addEventListener(EVENT.BUTTON_DOWN, _onSpinDown);
 	}
