@@ -102,8 +102,19 @@ namespace UnityEngine
 					if (_pair[0] == "tag") _child.tag = _pair[1];
 					else if (_pair[0] == "center" && _collider != null) _collider.center = vector(_pair[1]);
 					else if (_pair[0] == "size") _collider.size = vector(_pair[1]);
+					else if (_pair[0] == "script") _child.AddComponent(script(_pair[1]));
 				}
 			}
+		}
+
+		/// <summary>A script of the game (a MonoBehaviour) by its class name.</summary>
+		private static Type script(string pName)
+		{
+			foreach (System.Reflection.Assembly _assembly in AppDomain.CurrentDomain.GetAssemblies()) {
+				Type _type = _assembly.GetType(pName);
+				if (_type != null && typeof(MonoBehaviour).IsAssignableFrom(_type)) return _type;
+			}
+			throw new ArgumentException("no script " + pName);
 		}
 
 		private static Vector3 vector(string pText)
@@ -112,7 +123,21 @@ namespace UnityEngine
 			return new Vector3(float.Parse(_parts[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(_parts[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(_parts[2], System.Globalization.CultureInfo.InvariantCulture));
 		}
 
-		public static T[] LoadAll<T>(string pPath) where T : Object { return new T[0]; }
+		/// <summary>A sheet's sprites, cut as Resources/&lt;path&gt;.sprites describes them (lines "NAME WIDTH HEIGHT", in the sheet's order); else none.</summary>
+		public static T[] LoadAll<T>(string pPath) where T : Object
+		{
+			string _file = Path.Combine(root, pPath + ".sprites");
+			if (typeof(T) != typeof(Sprite) || !File.Exists(_file)) return new T[0];
+			List<T> _sprites = new List<T>();
+			foreach (string _line in File.ReadAllLines(_file)) {
+				string[] _words = _line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+				if (_words.Length < 3 || _words[0].StartsWith("#")) continue;
+				Sprite _sprite = new Sprite { name = _words[0] };
+				_sprite.size = new Vector2(float.Parse(_words[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(_words[2], System.Globalization.CultureInfo.InvariantCulture));
+				_sprites.Add((T)(Object)_sprite);
+			}
+			return _sprites.ToArray();
+		}
 
 		public static Object Load(string pPath, Type pType)
 		{

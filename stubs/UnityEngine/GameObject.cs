@@ -76,6 +76,7 @@ namespace UnityEngine
 		{
 			List<T> _found = new List<T>();
 			collect(_found, pIncludeInactive);
+			if (_found.Count == 0 && isPlaceholder && typeof(Component).IsAssignableFrom(typeof(T)) && !typeof(T).IsAbstract && !typeof(Collider).IsAssignableFrom(typeof(T))) _found.Add((T)(object)AddComponent(typeof(T)));
 			return _found.ToArray();
 		}
 

@@ -14,13 +14,14 @@ namespace UnityEngine
 		public Color color = Color.white;
 	}
 
-	/// <summary>A placeholder sprite: 64 x 64 world units with its pivot in the middle.</summary>
+	/// <summary>A placeholder sprite: 64 x 64 world units (or the size its sheet's description gives) with its pivot in the middle.</summary>
 	public class Sprite : Object
 	{
 		public const float SIZE = 64;
-		public Rect rect { get { return new Rect(0, 0, SIZE, SIZE); } }
-		public Vector2 pivot { get { return new Vector2(SIZE / 2, SIZE / 2); } }
-		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(SIZE, SIZE, 0)); } }
+		internal Vector2 size = new Vector2(SIZE, SIZE);
+		public Rect rect { get { return new Rect(0, 0, size.x, size.y); } }
+		public Vector2 pivot { get { return new Vector2(size.x / 2, size.y / 2); } }
+		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(size.x, size.y, 0)); } }
 	}
 
 	public class Renderer : Component
@@ -52,7 +53,7 @@ namespace UnityEngine
 			get {
 				if (sprite == null) return new Bounds(transform.position, Vector3.zero);
 				Vector3 _scale = transform.lossyScale;
-				return new Bounds(transform.position, new Vector3(Mathf.Abs(Sprite.SIZE * _scale.x), Mathf.Abs(Sprite.SIZE * _scale.y), 0));
+				return new Bounds(transform.position, new Vector3(Mathf.Abs(sprite.size.x * _scale.x), Mathf.Abs(sprite.size.y * _scale.y), 0));
 			}
 		}
 	}
