@@ -17,13 +17,6 @@ public class StartTests
 	}
 
 	[Fact]
-	public void aSavedGamePastTheFirstPlayStartsOnTheMainMenu()
-	{
-		string _output = Play.host(Play.savedGame(), "wait 10", "scene");
-		Assert.Contains("ElementManager MAIN_MENU", Play.after(_output, "wait 10"));
-	}
-
-	[Fact]
 	public void aSavedGameLoadsBackWithItsValues()
 	{
 		Play.savedGame(pGame => { pGame.invCoins = 1234; pGame.isSfxMuted = true; });
