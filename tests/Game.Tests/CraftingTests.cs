@@ -40,9 +40,7 @@ public class CraftingTests
 		Assert.Contains("ElementManager COLLECTION", _scenes[4]);
 		Assert.Contains("\"Tier II\"", _scenes[4]);
 
-		Application.persistentDataPath = _data;
-		typeof(SaveData).GetField("_savedGame", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-		SaveData.Load();
+		Play.loaded(_data);
 		Assert.Equal(50, SaveData.savedGame.invCoins);
 		Assert.Equal(0, SaveData.savedGame.invBronze);
 		Assert.Equal(2, SaveData.savedGame.weapons[WEAPON.SWORD_CONAN].getTierCurrent());

@@ -13,15 +13,6 @@ public class ExtrasTests
 		private void Update() { screen.update(Time.unscaledDeltaTime); }
 	}
 
-	/// <summary>The saved game in pData, as the next start loads it.</summary>
-	private static GameData load(string pData)
-	{
-		Application.persistentDataPath = pData;
-		typeof(SaveData).GetField("_savedGame", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		SaveData.Load();
-		return SaveData.savedGame;
-	}
-
 	/// <summary>The screen position of the active text mesh that reads pText, or null.</summary>
 	private static Vector3? textAt(string pText)
 	{
@@ -41,7 +32,7 @@ public class ExtrasTests
 		Assert.Contains("ElementManager SETTINGS", _settings);
 		Assert.Contains("\"Swipes\"", _settings);
 		Assert.Contains("\"Inverted\"", _settings);
-		GameData _game = load(_data);
+		GameData _game = Play.loaded(_data);
 		Assert.True(_game.isMusicMuted);
 		Assert.True(_game.isSfxMuted);
 		Assert.Equal(CONTROL_TYPE.SWIPES, _game.controlType);
@@ -58,7 +49,7 @@ public class ExtrasTests
 		string _afterNo = Play.after(_output, "wait 1\n> scene");
 		Assert.DoesNotContain("ElementManager RESET_DATA", _afterNo.Substring(0, _afterNo.IndexOf("> tap 222 204")));
 		Assert.Contains("\"Your data has been reset.\"", Play.after(_output, "wait 0.2"));
-		GameData _game = load(_data);
+		GameData _game = Play.loaded(_data);
 		Assert.Equal(500, _game.invCoins);
 		Assert.True(_game.firstTimePlay);
 	}
@@ -93,7 +84,7 @@ public class ExtrasTests
 		for (int i = 0; i < 35 * 4; i++) Play.frame();
 		Assert.True(textAt("Family Honor").Value.y > 768);
 		_hud.dispose();
-		Assert.True(load(_data).achievements["achievement_" + (int)ACHIEVEMENT.FAMILY_HONOR].completed);
+		Assert.True(Play.loaded(_data).achievements["achievement_" + (int)ACHIEVEMENT.FAMILY_HONOR].completed);
 	}
 
 	[Fact]

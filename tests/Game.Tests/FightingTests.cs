@@ -35,14 +35,6 @@ public class FightingTests
 
 	private static int _health(string pScene) { return Regex.Matches(pScene, "button_block_health_\\d+ ").Count; }
 
-	private static GameData _saved(string pData)
-	{
-		UnityEngine.Application.persistentDataPath = pData;
-		typeof(SaveData).GetField("_savedGame", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		SaveData.Load();
-		return SaveData.savedGame;
-	}
-
 	[Fact]
 	public void aLevelFromTheOverworldIsFoughtToAWinWhoseRewardsAreSaved()
 	{
@@ -51,7 +43,7 @@ public class FightingTests
 		Assert.Equal("1", _combo(_scene[0]));
 		Assert.Contains("ElementManager FIGHTING_RESULT_WIN", _scene[1]);
 		Assert.Contains("\"Victory!\"", _scene[1]);
-		GameData _game = _saved(_data);
+		GameData _game = Play.loaded(_data);
 		Assert.True(_game.levels[0][1].complete);
 		Assert.Equal(5, _game.levels[0][1].bestScore);
 		Assert.True(_game.levels[0][2].unlocked);
@@ -93,7 +85,7 @@ public class FightingTests
 		Assert.Contains("Avenir_White(Clone) (353, 162) \"2\"", _scene[0]);
 		Assert.Contains("\"hits left\"", _scene[0]);
 		Assert.True(int.Parse(_combo(_scene[0])) >= 2);
-		Assert.Equal(2, _saved(_data).numNukes);
+		Assert.Equal(2, Play.loaded(_data).numNukes);
 	}
 
 	[Fact]

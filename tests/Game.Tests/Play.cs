@@ -44,6 +44,15 @@ public static class Play
 		return _data;
 	}
 
+	/// <summary>The saved game in pData, as the next start loads it.</summary>
+	public static GameData loaded(string pData)
+	{
+		Application.persistentDataPath = pData;
+		typeof(SaveData).GetField("_savedGame", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		SaveData.Load();
+		return SaveData.savedGame;
+	}
+
 	/// <summary>The part of pOutput after the last line "> pCommand".</summary>
 	public static string after(string pOutput, string pCommand)
 	{

@@ -19,11 +19,9 @@ public class StartTests
 	[Fact]
 	public void aSavedGameLoadsBackWithItsValues()
 	{
-		Play.savedGame(pGame => { pGame.invCoins = 1234; pGame.isSfxMuted = true; });
-		typeof(SaveData).GetField("_savedGame", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-		SaveData.Load();
-		Assert.Equal(1234, SaveData.savedGame.invCoins);
-		Assert.True(SaveData.savedGame.isSfxMuted);
-		Assert.False(SaveData.savedGame.firstTimePlay);
+		GameData _game = Play.loaded(Play.savedGame(pGame => { pGame.invCoins = 1234; pGame.isSfxMuted = true; }));
+		Assert.Equal(1234, _game.invCoins);
+		Assert.True(_game.isSfxMuted);
+		Assert.False(_game.firstTimePlay);
 	}
 }
