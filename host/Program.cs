@@ -60,9 +60,11 @@ public static class Program
 		for (float _t = 0; _t < pSeconds - 1e-4f && !Application.isQuitting; _t += _FRAME) EngineLoop.runFrame(_FRAME);
 	}
 
-	private static void pointer(float pX, float pY, bool pHeld)
+	/// <summary>The mouse at pX, pY; with a finger number (the words' fourth), a touch of that finger instead.</summary>
+	private static void pointer(float pX, float pY, bool pHeld, string[] pWords = null)
 	{
-		Input.feedMouse(new Vector3(pX, pY, 0), pHeld);
+		if (pWords != null && pWords.Length > 3) Input.feedTouch(int.Parse(pWords[3]), new Vector3(pX, pY, 0), pHeld);
+		else Input.feedMouse(new Vector3(pX, pY, 0), pHeld);
 		EngineLoop.runFrame(_FRAME);
 	}
 
@@ -73,9 +75,9 @@ public static class Program
 				pointer(number(pWords[1]), number(pWords[2]), true);
 				pointer(number(pWords[1]), number(pWords[2]), false);
 				break;
-			case "down": pointer(number(pWords[1]), number(pWords[2]), true); break;
-			case "move": pointer(number(pWords[1]), number(pWords[2]), true); break;
-			case "up": pointer(number(pWords[1]), number(pWords[2]), false); break;
+			case "down": pointer(number(pWords[1]), number(pWords[2]), true, pWords); break;
+			case "move": pointer(number(pWords[1]), number(pWords[2]), true, pWords); break;
+			case "up": pointer(number(pWords[1]), number(pWords[2]), false, pWords); break;
 			case "swipe":
 				float _x1 = number(pWords[1]), _y1 = number(pWords[2]), _x2 = number(pWords[3]), _y2 = number(pWords[4]);
 				for (int i = 0; i <= 4; i++) pointer(_x1 + (_x2 - _x1) * i / 4f, _y1 + (_y2 - _y1) * i / 4f, true);
@@ -106,7 +108,8 @@ public static class Program
 		return (_sprites.Length > 0 && _sprites[0].color.a <= 0) || (_texts.Length > 0 && _texts[0].color.a <= 0);
 	}
 
-	/// <summary>Each active object's name and screen position (through the UI camera), and the text of text meshes;
+	/// <summary>Each active object's name and screen position (through the UI camera), its rotation about the screen's axis
+	/// in whole degrees where it is not 0, and the text of text meshes;
 	/// an object drawn fully transparent is not seen, and not listed.</summary>
 	public static void printScene()
 	{
@@ -115,6 +118,8 @@ public static class Program
 			if (!_object.activeInHierarchy || transparent(_object)) continue;
 			Vector3 _screen = _camera.WorldToScreenPoint(_object.transform.position);
 			string _line = "  " + _object.name + " (" + Mathf.RoundToInt(_screen.x) + ", " + Mathf.RoundToInt(_screen.y) + ")";
+			int _rotation = Mathf.RoundToInt(_object.transform.eulerAngles.z) % 360;
+			if (_rotation != 0) _line += " rot " + _rotation;
 			tk2dTextMesh[] _texts = _object.GetComponents<tk2dTextMesh>();
 			tk2dTextMesh _text = _texts.Length > 0 ? _texts[0] : null;
 			if (_text != null && !string.IsNullOrEmpty(_text.text)) _line += " \"" + _text.text.Replace("\n", "\\n") + "\"";

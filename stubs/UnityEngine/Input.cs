@@ -26,11 +26,12 @@ namespace UnityEngine
 		private static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
 		private static bool _mouseHeld, _mouseDown, _mouseUp;
+		private static readonly List<Touch> _touches = new List<Touch>();
 
 		public static Vector3 mousePosition { get; private set; }
 		public static bool multiTouchEnabled = true;
-		public static int touchCount { get { return 0; } }
-		public static Touch[] touches { get { return new Touch[0]; } }
+		public static int touchCount { get { return _touches.Count; } }
+		public static Touch[] touches { get { return _touches.ToArray(); } }
 		public static Touch GetTouch(int pIndex) { return touches[pIndex]; }
 		public static bool anyKey { get { return _held.Count > 0 || _mouseHeld; } }
 
@@ -60,6 +61,21 @@ namespace UnityEngine
 			_mouseHeld = pHeld;
 		}
 
+		/// <summary>A finger down, moved or lifted at pPosition: Began on its first frame, Moved when fed again, Stationary when not, Ended on the frame it is lifted.</summary>
+		public static void feedTouch(int pFinger, Vector3 pPosition, bool pHeld)
+		{
+			int _index = _touches.FindIndex(pTouch => pTouch.fingerId == pFinger);
+			if (_index < 0) {
+				if (pHeld) _touches.Add(new Touch { fingerId = pFinger, position = pPosition, phase = TouchPhase.Began });
+				return;
+			}
+			Touch _touch = _touches[_index];
+			_touch.position = pPosition;
+			if (!pHeld) _touch.phase = TouchPhase.Ended;
+			else if (_touch.phase != TouchPhase.Began) _touch.phase = TouchPhase.Moved;
+			_touches[_index] = _touch;
+		}
+
 		public static void feedKey(KeyCode pKey, bool pHeld)
 		{
 			if (pHeld && _held.Add(pKey)) _down.Add(pKey);
@@ -72,6 +88,12 @@ namespace UnityEngine
 			_down.Clear();
 			_up.Clear();
 			_mouseDown = _mouseUp = false;
+			_touches.RemoveAll(pTouch => pTouch.phase == TouchPhase.Ended);
+			for (int i = 0; i < _touches.Count; i++) {
+				Touch _touch = _touches[i];
+				_touch.phase = TouchPhase.Stationary;
+				_touches[i] = _touch;
+			}
 		}
 	}
 }

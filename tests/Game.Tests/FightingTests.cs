@@ -29,7 +29,7 @@ public class FightingTests
 
 	private static string _combo(string pScene)
 	{
-		Match _combo = Regex.Match(pScene, "Butch_Sundance\\(Clone\\) \\(839, \\d+\\) \"(\\d+)\"");
+		Match _combo = Regex.Match(pScene, "Butch_Sundance\\(Clone\\) \\(839, \\d+\\)(?: rot \\d+)? \"(\\d+)\"");
 		return _combo.Success ? _combo.Groups[1].Value : "0";
 	}
 

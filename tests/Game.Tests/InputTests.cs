@@ -1,4 +1,6 @@
 // The input rules every screen rests on, through the game's own ButtonBase and WMCloud's input.
+using System.Collections.Generic;
+using UnityEngine;
 using Xunit;
 
 public class InputTests
@@ -27,5 +29,20 @@ public class InputTests
 		string _swiped = Play.after(_output, "swipe 800 400 300 400");
 		Assert.Contains("\"2 / 21\"", _swiped);
 		Assert.Contains("ui_frame_bottom_1 (512, 0)", _swiped);
+	}
+
+	[Fact]
+	public void aFingerLiftedAwayAndDownAgainOnTheNextFrameGoesUpBeforeItsNewTouchWhileAnotherStaysDown()
+	{
+		Play.scene();
+		List<string> _events = new List<string>();
+		WMInput.InputDelegate _listen = (pInput, pPhase, pPointer) => { if (pInput == INPUT_TYPE.MOUSE) _events.Add(pPointer.id + " " + pPhase); };
+		WMCloud.instance.input.inputEvent += _listen;
+		foreach (int[] _touch in new int[][] { new[] { 1, 100, 1 }, new[] { 2, 900, 1 }, new[] { 1, 200, 0 }, new[] { 1, 300, 1 }, new[] { 1, 300, 0 }, new[] { 2, 900, 0 } }) {
+			Input.feedTouch(_touch[0], new Vector3(_touch[1], 300, 0), _touch[2] == 1);
+			Play.frame();
+		}
+		WMCloud.instance.input.inputEvent -= _listen;
+		Assert.Equal(new[] { "1 DOWN", "2 DOWN", "1 MOVE", "1 UP", "1 DOWN", "1 UP", "2 UP" }, _events);
 	}
 }

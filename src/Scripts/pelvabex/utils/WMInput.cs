@@ -136,8 +136,14 @@ public class WMInput
 			seen.Add(id);
 
 			WMPointer pointer;
-			if (touch.phase == TouchPhase.Began || !_multiTouch.TryGetValue(id, out pointer))
+			bool known = _multiTouch.TryGetValue(id, out pointer);
+			if (touch.phase == TouchPhase.Began || !known)
 			{
+				// a finger down again before its last release was raised: that one goes up first
+				if (known)
+				{
+					_updatePointer(pointer, pointer.currentPos.x, pointer.currentPos.y, false, false);
+				}
 				pointer = new WMPointer(id, touch.position.x, touch.position.y);
 			}
 

@@ -10,7 +10,7 @@ public class TutorialCountdown: Element
 	{
 		delayBeforeCountdown = timeBeforeEnable - 3f;
 		delayBetweenNumbers = 1f;
-		_countdownText = addElement<TextLocalized>(new TextLocalized(string.Empty, FONT.NONE, UnityEngine.TextAnchor.MiddleCenter, 0, 0, 0, 0, 0, 0, 0, 0, 0, textScale));
+		_countdownText = addElement<TextLocalized>(new TextLocalized(string.Empty, FONT.Butch_Sundance, UnityEngine.TextAnchor.MiddleCenter, 0, 0, 0, 0, 0, 0, 0, 0, 0, textScale));
 		_countdownText.disableLocalization();
 		_countdownText.setText(string.Empty);
 		for (int i = 0; i < 3; i++)
