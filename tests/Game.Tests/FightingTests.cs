@@ -11,6 +11,7 @@ using Xunit;
 public class FightingTests
 {
 	private const string _LEVEL_1 = "wait 10\ntap 894 130\nwait 3\ntap 322 613\nwait 3\ntap 152 659\nwait 2\ntap 903 112\nwait 8\ntap 512 384";
+	private const string _LEVEL_4 = "wait 10\ntap 894 130\nwait 3\ntap 322 613\nwait 3\ntap 692 629\nwait 2\ntap 903 112\nwait 8\ntap 512 384";
 	private const string _SWING_HIGH = "wait 3\nkey UpArrow\nwait 0.3\nevent AnimationAttackHit\nwait 0.5\nscene";
 
 	// a player past the fighting tutorials (a tutorial holds the fight until its move is made)
@@ -68,13 +69,23 @@ public class FightingTests
 	{
 		string _data = Play.savedGame(pGame => { _veteran(pGame); pGame.levels[0][4].unlocked = true; });
 		const string _ROUND = "wait 3\nevent AnimationAttackHit\nscene\nevent AnimationQTEComplete";
-		string _output = Play.host(_data, "wait 10\ntap 894 130\nwait 3\ntap 322 613\nwait 3\ntap 692 629\nwait 2\ntap 903 112\nwait 8\ntap 512 384",
-			"wait 25", _ROUND, _ROUND, string.Join("\n", Enumerable.Repeat(_ROUND, 8)), "wait 5", "scene");
+		string _output = Play.host(_data, _LEVEL_4, "wait 25", _ROUND, _ROUND, string.Join("\n", Enumerable.Repeat(_ROUND, 8)), "wait 5", "scene");
 		List<string> _scene = _scenes(_output);
 		Assert.True(_health(_scene[1]) > 0);
 		Assert.Equal(_health(_scene[0]) - 1, _health(_scene[1]));
 		Assert.Contains("GameOver Level=1-4 KilledBy=elite", _output);
 		Assert.Contains("ElementManager FIGHTING_RESULT_LOSE", _scene.Last());
+	}
+
+	[Fact]
+	public void theButtonsAnswerAgainAfterThePlayerIsHit()
+	{
+		// at 1-4 a falling arrow and the shieldbearer hit the player in the first 9 s; the high enemy after them is in
+		// reach of a swing begun at 11.2 s
+		string _data = Play.savedGame(pGame => { _veteran(pGame); pGame.levels[0][4].unlocked = true; });
+		List<string> _scene = _scenes(Play.host(_data, _LEVEL_4, "wait 9", "scene", "wait 2.2", "tap 831 200", "wait 0.3", "event AnimationAttackHit", "wait 0.5", "scene"));
+		Assert.True(_health(_scene[0]) < 12);
+		Assert.Equal("1", _combo(_scene[1]));
 	}
 
 	[Fact]

@@ -24,6 +24,8 @@ public class ScreenFightingHud : ScreenBase
 	private TextElement				_nukeHitsLeft;
 	private Element					_counterOverlay;
 	private bool					_inputDisabled;
+	private bool					_inputDisabledForGood;
+	private int						_inputDisabledTimers;
 	
 	// Input
 	private ButtonGameplay			_btnUp;
@@ -909,6 +911,19 @@ public class ScreenFightingHud : ScreenBase
 	private void _disableInput(WMEvent pEvent)
 	{
 		_inputDisabled			= true;
+		// one that carries a time ends after it (after the last of those running), with the buttons as _showUI leaves
+		// them (an elite's fight shows them at its end); one without a time stays until the screen goes
+		if (pEvent.data == null || !pEvent.data.ContainsKey("time")) {
+			_inputDisabledForGood = true;
+		} else if (!_inputDisabledForGood) {
+			_inputDisabledTimers++;
+			_tween.timer(pEvent.data.getFloat("time")).onComplete(
+			delegate() {
+				if (--_inputDisabledTimers > 0 || _inputDisabledForGood) return;
+				_inputDisabled = false;
+				if (_qteState == QTE_STATE.NONE) _showUI();
+			});
+		}
 		
 		if (WMCloud.instance.getInt(CLOUD.INT_CONTROL_SCHEME) == 0) {
 			_btnUp.disable();

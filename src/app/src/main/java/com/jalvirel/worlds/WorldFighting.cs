@@ -1031,7 +1031,7 @@ public class WorldFighting : World
 
                 float tempTutDist = _getBestAttackDistance(dt);
                 TUTORIAL tempTutorial = TUTORIAL.NONE;
-                if(WMCloud.instance.getTutorial(TUTORIAL.SPEAR_ATTACK_1) || WMCloud.instance.getTutorial(TUTORIAL.SHIELD_ATTACK_1) || WMCloud.instance.getTutorial(TUTORIAL.SPEAR_ATTACK_3) || WMCloud.instance.getTutorial(TUTORIAL.SHIELD_ATTACK_3))
+                if(_closestEnemy != null && (WMCloud.instance.getTutorial(TUTORIAL.SPEAR_ATTACK_1) || WMCloud.instance.getTutorial(TUTORIAL.SHIELD_ATTACK_1) || WMCloud.instance.getTutorial(TUTORIAL.SPEAR_ATTACK_3) || WMCloud.instance.getTutorial(TUTORIAL.SHIELD_ATTACK_3)))
                 {
                     if(_closestEnemy.typeEnemy == TYPE_ENEMY.SPEAR_COUNTER)
                     {
