@@ -6,8 +6,6 @@ namespace UnityEngine
 	public class AnimationEvent
 	{
 		public string stringParameter = "";
-		public float floatParameter;
-		public int intParameter;
 		public string functionName = "";
 	}
 
@@ -24,7 +22,6 @@ namespace UnityEngine
 		public void Play(string pState, int pLayer = -1, float pNormalizedTime = 0) { stateName = pState; normalizedTime = pNormalizedTime; }
 		public void Stop() { stateName = null; }
 		public void SetFloat(string pName, float pValue) { _floats[pName] = pValue; }
-		public float GetFloat(string pName) { float _value; return _floats.TryGetValue(pName, out _value) ? _value : 0; }
 	}
 
 	public class Animation : Behaviour

@@ -6,14 +6,12 @@ using System.IO;
 namespace UnityEngine
 {
 	public enum SystemLanguage { English, French, German, Spanish, Italian, Portuguese, Russian, Japanese, Korean, Chinese, Unknown }
-	public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer }
 
 	public static class Application
 	{
 		public static string persistentDataPath = Directory.GetCurrentDirectory();
 		public static string loadedLevelName = "init";
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
-		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 		public static int targetFrameRate = -1;
 		public static bool isQuitting { get; internal set; }
 		internal static AsyncOperation pendingLoad;
@@ -25,8 +23,6 @@ namespace UnityEngine
 			return pendingLoad;
 		}
 
-		public static void LoadLevel(string pName) { LoadLevelAsync(pName); EngineLoop.completeLoad(); }
-
 		public static void OpenURL(string pUrl) { Console.WriteLine("[Application] OpenURL " + pUrl); }
 		public static void Quit() { isQuitting = true; }
 	}
@@ -36,7 +32,6 @@ namespace UnityEngine
 		public readonly string levelName;
 		public bool isDone { get; internal set; }
 		public float progress { get { return isDone ? 1 : 0; } }
-		public bool allowSceneActivation = true;
 		internal AsyncOperation(string pLevelName) { levelName = pLevelName; }
 	}
 
@@ -65,8 +60,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object pMessage) { Console.WriteLine(pMessage); }
-		public static void LogWarning(object pMessage) { Console.WriteLine(pMessage); }
-		public static void LogError(object pMessage) { Console.WriteLine(pMessage); }
 		public static void DrawRay(Vector3 pStart, Vector3 pDirection, Color pColor, float pDuration = 0) { }
 	}
 
@@ -85,7 +78,6 @@ namespace UnityEngine
 		public static Object Load(string pPath) { return Load(pPath, typeof(GameObject)); }
 		public static T Load<T>(string pPath) where T : Object { return Load(pPath, typeof(T)) as T; }
 
-		/// <summary>The pieces of a sprite sheet are art and are not here: the sheet comes back empty.</summary>
 		/// <summary>Lines "NAME tag=TAG center=X,Y,Z size=X,Y,Z": a child of that name with a box collider of that centre and size;
 		/// a line without a size is a plain child (a named part the scripts look up).</summary>
 		private static void addColliders(GameObject pPrefab, string[] pLines)

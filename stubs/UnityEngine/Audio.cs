@@ -17,6 +17,5 @@ namespace UnityEngine
 		public void Play() { isPlaying = clip != null; time = 0; }
 		public void Stop() { isPlaying = false; }
 		public void Pause() { isPlaying = false; }
-		public void PlayOneShot(AudioClip pClip, float pVolume = 1) { }
 	}
 }

@@ -161,7 +161,6 @@ namespace UnityEngine
 	public class Behaviour : Component
 	{
 		public bool enabled = true;
-		public bool isActiveAndEnabled { get { return enabled && gameObject.activeInHierarchy; } }
 	}
 
 	/// <summary>Unity calls Awake, Start, Update and the application messages by name; the stand-in's EngineLoop does the same.</summary>

@@ -24,23 +24,17 @@ namespace UnityEngine
 	{
 		private static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
-		private static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
-		private static bool _mouseHeld, _mouseDown, _mouseUp;
+		private static bool _mouseHeld, _mouseDown;
 		private static readonly List<Touch> _touches = new List<Touch>();
 
 		public static Vector3 mousePosition { get; private set; }
-		public static bool multiTouchEnabled = true;
 		public static int touchCount { get { return _touches.Count; } }
 		public static Touch[] touches { get { return _touches.ToArray(); } }
-		public static Touch GetTouch(int pIndex) { return touches[pIndex]; }
-		public static bool anyKey { get { return _held.Count > 0 || _mouseHeld; } }
 
 		public static bool GetMouseButton(int pButton) { return pButton == 0 && _mouseHeld; }
 		public static bool GetMouseButtonDown(int pButton) { return pButton == 0 && _mouseDown; }
-		public static bool GetMouseButtonUp(int pButton) { return pButton == 0 && _mouseUp; }
 		public static bool GetKey(KeyCode pKey) { return _held.Contains(pKey); }
 		public static bool GetKeyDown(KeyCode pKey) { return _down.Contains(pKey); }
-		public static bool GetKeyUp(KeyCode pKey) { return _up.Contains(pKey); }
 		public static string[] GetJoystickNames() { return new string[0]; }
 
 		/// <summary>Arrow keys drive "Horizontal" and "Vertical", as Unity's default input settings do; other axes read 0.</summary>
@@ -57,7 +51,6 @@ namespace UnityEngine
 		{
 			mousePosition = pPosition;
 			if (pHeld && !_mouseHeld) _mouseDown = true;
-			if (!pHeld && _mouseHeld) _mouseUp = true;
 			_mouseHeld = pHeld;
 		}
 
@@ -79,15 +72,14 @@ namespace UnityEngine
 		public static void feedKey(KeyCode pKey, bool pHeld)
 		{
 			if (pHeld && _held.Add(pKey)) _down.Add(pKey);
-			if (!pHeld && _held.Remove(pKey)) _up.Add(pKey);
+			if (!pHeld) _held.Remove(pKey);
 		}
 
-		/// <summary>Called by the frame loop after each frame: the down and up edges last one frame.</summary>
+		/// <summary>Called by the frame loop after each frame: the down edges and a lifted finger last one frame.</summary>
 		internal static void endFrame()
 		{
 			_down.Clear();
-			_up.Clear();
-			_mouseDown = _mouseUp = false;
+			_mouseDown = false;
 			_touches.RemoveAll(pTouch => pTouch.phase == TouchPhase.Ended);
 			for (int i = 0; i < _touches.Count; i++) {
 				Touch _touch = _touches[i];

@@ -144,7 +144,6 @@ namespace UnityEngine
 		public static float Ceil(float pV) { return (float)Math.Ceiling(pV); }
 		public static float Round(float pV) { return (float)Math.Round(pV, MidpointRounding.ToEven); }
 		public static int FloorToInt(float pV) { return (int)Math.Floor(pV); }
-		public static int CeilToInt(float pV) { return (int)Math.Ceiling(pV); }
 		public static int RoundToInt(float pV) { return (int)Math.Round(pV, MidpointRounding.ToEven); }
 		public static float Max(float pA, float pB) { return Math.Max(pA, pB); }
 		public static int Max(int pA, int pB) { return Math.Max(pA, pB); }
@@ -152,13 +151,11 @@ namespace UnityEngine
 		public static int Min(int pA, int pB) { return Math.Min(pA, pB); }
 		public static float Clamp(float pV, float pMin, float pMax) { return pV < pMin ? pMin : (pV > pMax ? pMax : pV); }
 		public static int Clamp(int pV, int pMin, int pMax) { return pV < pMin ? pMin : (pV > pMax ? pMax : pV); }
-		public static float Lerp(float pA, float pB, float pT) { return pA + (pB - pA) * Clamp(pT, 0, 1); }
 	}
 
 	public static class Random
 	{
 		private static System.Random _generator = new System.Random();
-		public static void InitState(int pSeed) { _generator = new System.Random(pSeed); }
 		public static float value { get { return (float)_generator.NextDouble(); } }
 		/// <summary>A float in [min, max]; an int in [min, max).</summary>
 		public static float Range(float pMin, float pMax) { return pMin + (float)_generator.NextDouble() * (pMax - pMin); }

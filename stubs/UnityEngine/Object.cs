@@ -51,7 +51,6 @@ namespace UnityEngine
 			else pObject.destroyed = true;
 		}
 
-		public static void DestroyImmediate(Object pObject) { Destroy(pObject); }
 
 		public static void DontDestroyOnLoad(Object pObject)
 		{

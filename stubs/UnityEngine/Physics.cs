@@ -19,7 +19,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
 		/// <summary>Slab test of the ray against this collider's world bounds.</summary>

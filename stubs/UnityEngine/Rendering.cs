@@ -89,7 +89,6 @@ namespace UnityEngine
 		public bool orthographic = true;
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
-		public static Camera main { get { GameObject _holder = GameObject.Find("Main Camera"); return _holder == null ? null : _holder.GetComponent<Camera>(); } }
 
 		private float unitsPerPixel { get { return orthographicSize * 2 / Screen.height; } }
 

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: Social (UnityEngine.SocialPlatforms). Sign-in is not rebuilt: nobody is signed in,
-// authentication answers false and reports answer false.
+// authentication answers false and reports answer false. Also the empty UnityEngine.UI namespace the scripts name.
 using System;
 
 namespace UnityEngine.SocialPlatforms

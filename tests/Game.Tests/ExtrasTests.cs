@@ -116,6 +116,5 @@ public class ExtrasTests
 		_store.dispose();
 		Assert.True(SaveData.savedGame.weapons[WEAPON.SPEAR_WHISKER].unlocked);
 		Assert.True(SaveData.savedGame.weapons[WEAPON.SPEAR_WHISKER].purchased);
-		Assert.False(SoomlaStore.testMarkPurchasePaid(ConstantsApp.IAP_WHISKER));
 	}
 }

@@ -24,7 +24,6 @@ public class QTEBase : Element
 	protected WMTweener _tween;
 	protected List<QTEBase> _siblings;
 	protected int _index;
-	protected int _count;
 	protected bool _isLive;
 
 	private QTE_TYPE _type;
@@ -42,7 +41,6 @@ public class QTEBase : Element
 		_onResult = pOnResult;
 		_siblings = pSiblings;
 		_index = pIndex;
-		_count = pCount;
 		_timeLeft = TIME_LIMIT;
 		_isDone = false;
 		_isSuccessful = false;

@@ -102,7 +102,7 @@ public class QTEConnect : QTEBase
 				return;
 			}
 
-			if (_distTo(pPoint, pos.x, pos.y) > DOT_RADIUS)
+			if (WMMath.distBetweenPoints(pPoint, pos) > DOT_RADIUS)
 			{
 				if (pPhase == INPUT_PHASE.DOWN)
 				{
@@ -122,7 +122,7 @@ public class QTEConnect : QTEBase
 
 		_stretch(_drawnLine, pPoint.x, pPoint.y);
 
-		if (_distTo(pPoint, _pointTwoX, _pointTwoY) <= DOT_RADIUS)
+		if (WMMath.distBetweenPoints(pPoint, new WMPoint(_pointTwoX, _pointTwoY, 0)) <= DOT_RADIUS)
 		{
 			_stretch(_drawnLine, _pointTwoX, _pointTwoY);
 			_pass(_pointTwoX, _pointTwoY, Mathf.Atan2(pos.y - _pointTwoY, _pointTwoX - pos.x) * WMMath.RAD_TO_DEG);
@@ -132,11 +132,6 @@ public class QTEConnect : QTEBase
 			_pointer = null;
 			_fail();
 		}
-	}
-
-	private static float _distTo(WMPoint pPoint, float pX, float pY)
-	{
-		return Mathf.Sqrt((pPoint.x - pX) * (pPoint.x - pX) + (pPoint.y - pY) * (pPoint.y - pY));
 	}
 
 	// Lays pLine from point one to (pX, pY)

@@ -1,7 +1,8 @@
+// Stand-in for the Flurry analytics service, which is not rebuilt: the sessions and events it is given are logged and
+// sent nowhere.
 using UnityEngine;
 using System.Collections.Generic;
 
-// Analytics sessions and events; they are not sent anywhere, only logged
 public class WMFlurryManager
 {
 	private static WMFlurryManager _instance;
