@@ -81,11 +81,13 @@ public class FightingTests
 	public void theButtonsAnswerAgainAfterThePlayerIsHit()
 	{
 		// at 1-4 a falling arrow and the shieldbearer hit the player in the first 9 s; the high enemy after them is in
-		// reach of a swing begun at 11.2 s
-		string _data = Play.savedGame(pGame => { _veteran(pGame); pGame.levels[0][4].unlocked = true; });
-		List<string> _scene = _scenes(Play.host(_data, _LEVEL_4, "wait 9", "scene", "wait 2.2", "tap 831 200", "wait 0.3", "event AnimationAttackHit", "wait 0.5", "scene"));
+		// reach of a swing begun at 11.2 s; with no battalion left, its button takes no tap (its tutorial would open)
+		string _data = Play.savedGame(pGame => { _veteran(pGame); pGame.levels[0][4].unlocked = true; pGame.numNukes = 0; pGame.tutorialNuke = true; });
+		List<string> _scene = _scenes(Play.host(_data, _LEVEL_4, "wait 9", "scene", "wait 2.2", "tap 831 200", "wait 0.3", "event AnimationAttackHit", "wait 0.5", "scene",
+			"tap 300 110", "wait 0.5", "scene"));
 		Assert.True(_health(_scene[0]) < 12);
 		Assert.Equal("1", _combo(_scene[1]));
+		Assert.DoesNotContain("\"Surrounded?", _scene[2]);
 	}
 
 	[Fact]

@@ -911,8 +911,8 @@ public class ScreenFightingHud : ScreenBase
 	private void _disableInput(WMEvent pEvent)
 	{
 		_inputDisabled			= true;
-		// one that carries a time ends after it (after the last of those running), with the buttons as _showUI leaves
-		// them (an elite's fight shows them at its end); one without a time stays until the screen goes
+		// one that carries a time ends after it (after the last of those running), enabling again what it disabled
+		// (an elite's fight shows the buttons at its end); one without a time stays until the screen goes
 		if (pEvent.data == null || !pEvent.data.ContainsKey("time")) {
 			_inputDisabledForGood = true;
 		} else if (!_inputDisabledForGood) {
@@ -921,7 +921,23 @@ public class ScreenFightingHud : ScreenBase
 			delegate() {
 				if (--_inputDisabledTimers > 0 || _inputDisabledForGood) return;
 				_inputDisabled = false;
-				if (_qteState == QTE_STATE.NONE) _showUI();
+				if (_qteState != QTE_STATE.NONE) return;
+				
+				if (WMCloud.instance.getInt(CLOUD.INT_CONTROL_SCHEME) == 0) {
+					_btnUp.enable();
+					_btnUp.alpha	= 0.5f;
+					_btnDown.enable();
+					_btnDown.alpha	= 0.5f;
+					if (WMCloud.instance.getInt(CLOUD.INT_WORLD) >= 4) {
+						_btnRight.enable();
+						_btnRight.alpha = 0.5f;
+					}
+				}
+				
+				_counterButton.enable();
+				// the battalion button only where it is shown, with a battalion to use and no attack running
+				if (_nukeButton.alpha > 0 && _nukeHitsLeft.alpha <= 0 && (SaveData.savedGame.numNukes > 0 || StoreInventory.GetItemBalance(ConstantsApp.BATTALION_ATTACKS_INFINITE) > 0))
+					_nukeButton.enable();
 			});
 		}
 		
