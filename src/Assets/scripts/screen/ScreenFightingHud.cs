@@ -922,6 +922,11 @@ public class ScreenFightingHud : ScreenBase
 				if (--_inputDisabledTimers > 0 || _inputDisabledForGood) return;
 				_inputDisabled = false;
 				if (_qteState != QTE_STATE.NONE) return;
+				// an elite's end that passed while disabled left its buttons hidden: show them as it would
+				if (_enemyHealth.isHidden && _materialTray.alpha <= 0) {
+					_showUI();
+					return;
+				}
 				
 				if (WMCloud.instance.getInt(CLOUD.INT_CONTROL_SCHEME) == 0) {
 					_btnUp.enable();
