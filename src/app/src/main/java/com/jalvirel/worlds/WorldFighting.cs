@@ -437,7 +437,7 @@ public class WorldFighting : World
 					_tween
 						.timer(tempCamTime / 2f)
 						.onComplete(delegate(){
-							_setQTEState(QTE_STATE.WAIT_INPUT);
+							_setQTEState(_qteEnemy == null || _qteEnemy.health <= 0 ? QTE_STATE.FINISH_QTE : QTE_STATE.WAIT_INPUT);
 						});
 				}
 				break;
