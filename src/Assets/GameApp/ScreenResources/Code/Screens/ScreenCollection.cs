@@ -207,10 +207,11 @@ public class ScreenCollection : ScreenBase
         base.update(dt);
 
         _gotInput = false;
+        bool moved = false;
 
         if (_leftVel > 0f)
         {
-            _processDragging(_leftVel * dt);
+            if (!moved) { _processDragging(_leftVel * dt); moved = true; }
             _leftVel -= _DECELERATION * dt;
             if (_leftVel < 0f)
             {
@@ -219,7 +220,7 @@ public class ScreenCollection : ScreenBase
         }
         if (_middleVel > 0f)
         {
-            _processDragging(_middleVel * dt);
+            if (!moved) { _processDragging(_middleVel * dt); moved = true; }
             _middleVel -= _DECELERATION * dt;
             if (_middleVel < 0f)
             {
@@ -228,7 +229,7 @@ public class ScreenCollection : ScreenBase
         }
         if (_rightVel > 0f)
         {
-            _processDragging(_rightVel * dt);
+            if (!moved) { _processDragging(_rightVel * dt); moved = true; }
             _rightVel -= _DECELERATION * dt;
             if (_rightVel < 0f)
             {
@@ -237,7 +238,7 @@ public class ScreenCollection : ScreenBase
         }
         if (_leftVel < 0f)
         {
-            _processDragging(_leftVel * dt);
+            if (!moved) { _processDragging(_leftVel * dt); moved = true; }
             _leftVel += _DECELERATION * dt;
             if (_leftVel > 0f)
             {
@@ -246,7 +247,7 @@ public class ScreenCollection : ScreenBase
         }
         if (_middleVel < 0f)
         {
-            _processDragging(_middleVel * dt);
+            if (!moved) { _processDragging(_middleVel * dt); moved = true; }
             _middleVel += _DECELERATION * dt;
             if (_middleVel > 0f)
             {
@@ -255,7 +256,7 @@ public class ScreenCollection : ScreenBase
         }
         if (_rightVel < 0f)
         {
-            _processDragging(_rightVel * dt);
+            if (!moved) { _processDragging(_rightVel * dt); moved = true; }
             _rightVel += _DECELERATION * dt;
             if (_rightVel > 0f)
             {
