@@ -14,7 +14,7 @@ public class ConstantsPool : MonoBehaviour
 	private static ConstantsPool __instance;
 	public static ConstantsPool instance {
 		get {
-			if(__instance == null) {
+			if((object)__instance == null) {
 				__instance = new ConstantsPool();
 			}
 			return __instance;
