@@ -778,6 +778,7 @@ public class World
 
     private void _worldLoaded()
     {
+        _loadComplete = true;
         WMCloud.instance.dispatcher.dispatchEvent(WMEvent.EventWithKeysAndObjects(EVENT.WORLD_LOAD_COMPLETE));
     }	
 }
