@@ -94,6 +94,7 @@ class TutorialForgeAdv : StationForgeAdv {
         }
         
         _animTimer -= dt;
+        _checkInRange(_heatRange);
 
         _doMovement(dt);
         _doRangeMovement(dt);
