@@ -141,7 +141,7 @@ public class Main : MonoBehaviour
 		    !_ui.isScreenOpen(SCREEN.FIGHTING_GAMEPLAY_MENU) &&
 		    !_ui.isScreenOpen(SCREEN.CRAFTING_GAMEPLAY_MENU)) {
 
-			ConstantsApp.dispatchFlowEvent(FLOW.FIGHTING_GAMEPLAY_MENU_OPEN);
+			ConstantsApp.dispatchFlowEvent(Application.loadedLevelName == "crafting" ? FLOW.CRAFTING_GAMEPLAY_MENU_OPEN : FLOW.FIGHTING_GAMEPLAY_MENU_OPEN);
 		}
 	}
 
@@ -519,11 +519,11 @@ public class Main : MonoBehaviour
 	}
 
 	private void _calcViewportSize(Vector2 _screenWidth) {
-		ConstantsApp.SCALE_MAX    = _getScaleRatio(true);
-		ConstantsApp.SCALE_MIN    = _getScaleRatio(false);
-
 		ConstantsApp.STAGE_WIDTH  = _screenWidth.x;
 		ConstantsApp.STAGE_HEIGHT = _screenWidth.y;
+
+		ConstantsApp.SCALE_MAX    = _getScaleRatio(true);
+		ConstantsApp.SCALE_MIN    = _getScaleRatio(false);
 
 		ConstantsApp.STAGE_CENTER_X = ConstantsApp.STAGE_WIDTH  / 2;
 		ConstantsApp.STAGE_CENTER_Y = ConstantsApp.STAGE_HEIGHT / 2;
