@@ -63,6 +63,22 @@ public class CraftingTests
 	}
 
 	[Fact]
+	public void theAdvancedGrinderRunsWhileTheBladeIsHeldThroughTapsOfTheSpinButtonAndStopsWhenTheBladeIsLetGoOnIt()
+	{
+		scene(WEAPON.SWORD_SHAMSHIR, 3); // a rare weapon's grind: the advanced one, with the spin button (904, 120)
+		SaveData.savedGame.tutorialGrindAdv = false;
+		begin();
+		for (int i = 0; i < 35; i++) Play.frame();
+		finger(0, 512, 300, true);
+		finger(1, 904, 120, true);
+		finger(1, 904, 120, false);
+		Assert.True(WMCloud.instance.sound.isPlaying(SOUND.maa_sfx_grinder_loop));
+		finger(0, 904, 120, true);
+		finger(0, 904, 120, false);
+		Assert.False(WMCloud.instance.sound.isPlaying(SOUND.maa_sfx_grinder_loop));
+	}
+
+	[Fact]
 	public void theResultAddsTheXpOfTheQualityAndNamesIt()
 	{
 		foreach (SCORE _quality in new SCORE[] { SCORE.GOLD, SCORE.BRONZE }) {
@@ -98,9 +114,21 @@ public class CraftingTests
 	private static float craft(WEAPON pWeapon, int pStation, bool pGood)
 	{
 		scene(pWeapon, pStation);
-		WMCloud.instance.setInt(CLOUD.INT_CRAFTING_DIFFICULTY, 1);
 		_unitScore = -1;
 		WMCloud.instance.dispatcher.addEventListener(EVENT.STATION_COMPLETE, _onStationComplete);
+		begin();
+		Action _play = player(SaveData.savedGame.currWeapon.getCurrentStation(), pGood);
+		for (int i = 0; i < 45 * 35 && _unitScore < 0; i++) _play();
+		pointer(512, 384, false);
+		Play.frame();
+		WMCloud.instance.dispatcher.removeEventListener(EVENT.STATION_COMPLETE, _onStationComplete);
+		return _unitScore;
+	}
+
+	/// <summary>The crafting level of the scene's weapon built and begun as Main and the armory leave it.</summary>
+	private static void begin()
+	{
+		WMCloud.instance.setInt(CLOUD.INT_CRAFTING_DIFFICULTY, 1);
 		WorldCrafting _world = new WorldCrafting();
 		GameObject _ui = GameObject.Find("UI Content");
 		_last = _ui.AddComponent<CraftDriver>();
@@ -109,12 +137,6 @@ public class CraftingTests
 		_last.hud.isOnTop = true;
 		_world.start();
 		Play.tap(512, 384);
-		Action _play = player(SaveData.savedGame.currWeapon.getCurrentStation(), pGood);
-		for (int i = 0; i < 45 * 35 && _unitScore < 0; i++) _play();
-		pointer(512, 384, false);
-		Play.frame();
-		WMCloud.instance.dispatcher.removeEventListener(EVENT.STATION_COMPLETE, _onStationComplete);
-		return _unitScore;
 	}
 
 	private static void _onStationComplete(WMEvent pEvent) { _unitScore = pEvent.data.getFloat("unitScore"); }
@@ -130,6 +152,7 @@ public class CraftingTests
 	private static Vector3 screen(GameObject pObject) { return new Vector3(pObject.transform.position.x, 768 + pObject.transform.position.y, 0); }
 
 	private static void pointer(float pX, float pY, bool pHeld) { Input.feedMouse(new Vector3(pX, pY, 0), pHeld); Play.frame(); }
+	private static void finger(int pFinger, float pX, float pY, bool pHeld) { Input.feedTouch(pFinger, new Vector3(pX, pY, 0), pHeld); Play.frame(); }
 
 	/// <summary>A good or a bad player of the station, as one frame's (or a gesture's) play. A bad one does nothing, or at
 	/// the forge holds the heat against the left end of its bar.</summary>

@@ -116,6 +116,7 @@ internal class StationGrind : Station
 		this._blade.introTween();
 		this._weaponDragVel = 0f;
 		this._scoreUnit = 0f;
+		this._totalTime = 0f;
 	}
 
 	public override void disable()
@@ -453,7 +454,7 @@ internal class StationGrind : Station
 				this._prevMouseX + " " + this._pointerX
 			}
 		}));
-		if (ScreenCraftingHud.SpinButtonContainsPoint(pPointer))
+		if (ScreenCraftingHud.SpinButtonContainsPoint(pPointer) && (pPhase != INPUT_PHASE.UP || pPointer != this._pointerDrag))
 		{
 			return;
 		}
