@@ -143,6 +143,24 @@ public class RulesTests
 		Assert.Equal(12, health);
 	}
 
+	[Fact]
+	public void anElitesEndLeavesTheBattalionButtonTakingNoTapWithNoBattalionLeft()
+	{
+		scene(pGame => { pGame.numNukes = 0; pGame.tutorialNuke = true; });
+		WMCloud.instance.setInt(CLOUD.INT_WORLD, 1);
+		hud();
+		int _tutorials = 0;
+		WMEventDispatcher.EventDelegate _count = pEvent => _tutorials++;
+		WMCloud.instance.dispatcher.addEventListener(EVENT.HELP_PAUSE, _count);
+		send(EVENT.BEGIN_ELITE_FIGHT);
+		for (int i = 0; i < 35; i++) Play.frame();
+		send(EVENT.END_ELITE_FIGHT);
+		for (int i = 0; i < 35 * 3; i++) Play.frame();
+		Play.tap(300, 110);
+		WMCloud.instance.dispatcher.removeEventListener(EVENT.HELP_PAUSE, _count);
+		Assert.Equal(0, _tutorials);
+	}
+
 	/// <summary>Starts an elite action of one QTE as WorldFighting does; answers the QTE's place on the screen and where its arrow points (screen, y up).</summary>
 	private static Vector3 startQte(ACTION_QTE pAction, out Vector3 pArrow)
 	{

@@ -1072,10 +1072,11 @@ public class ScreenFightingHud : ScreenBase
 		if (_inputDisabled) return;
 		
 		_counterButton.enable();
-		_nukeButton.enable();
+		if (WMCloud.instance.getInt(CLOUD.INT_WORLD) != 0 && _nukeHitsLeft.alpha <= 0 && (SaveData.savedGame.numNukes > 0 || StoreInventory.GetItemBalance(ConstantsApp.BATTALION_ATTACKS_INFINITE) > 0))
+			_nukeButton.enable();
 		_playerHealth.alpha				= 1.0f;
 		_counterButton.alpha			= 1.0f;
-		_nukeButton.alpha				= 1.0f;
+		_nukeButton.alpha				= (WMCloud.instance.getInt(CLOUD.INT_WORLD) == 0) ? 0.0f : 1.0f;
 		_materialTray.alpha				= 1.0f;
 		_btnUp.enable();
 		_btnUp.alpha = 0.5f;
