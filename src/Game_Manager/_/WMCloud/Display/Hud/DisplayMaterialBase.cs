@@ -18,6 +18,7 @@ public class DisplayMaterialBase : DisplayBase
 
 	public DisplayMaterialBase(bool pIsInventory, WMTweener pTween, float pX, float pY, float pScale) : base(pTween, ASSET.NONE, SPRITE.NONE, "DisplayMaterialBase", pX, pY, 0, 0, 0, 0, pScale)
 	{
+		_isInventory = pIsInventory;
 	}
 
 	// dispose
