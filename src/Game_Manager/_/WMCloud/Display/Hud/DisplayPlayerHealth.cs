@@ -84,7 +84,7 @@ public class DisplayPlayerHealth : DisplayBase
     {
         _health = WMCloud.instance.getInt(_updateValue());
         _maxHealth = WMCloud.instance.getInt(CLOUD.INT_HEALTH_MAX);
-        int tHealthLost = (_maxHealth - _health) * (12/_maxHealth); //total lives = 12
+        int tHealthLost = (_maxHealth - _health) * 12 / _maxHealth; //total lives = 12
         int tTotalShields =_shieldPieces.Count;
 
         while (--tTotalShields >= 0)
