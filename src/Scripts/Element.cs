@@ -125,8 +125,8 @@ public class Element {
 			_spriteHeight = _sprite.bounds.size.y;
 		
 			if(_sprite.sprite != null){
-				_origin.x = _sprite.sprite.pivot.x / _spriteWidth;
-				_origin.y = _sprite.sprite.pivot.y / _spriteHeight;
+				_origin.x = _sprite.sprite.pivot.x / _sprite.sprite.rect.width;
+				_origin.y = _sprite.sprite.pivot.y / _sprite.sprite.rect.height;
 			}
 		
 			_sprite.sortingLayerName = _sortingLayer;
@@ -220,8 +220,8 @@ public class Element {
 	public virtual string setSortingLayer(string pLayer, bool setChildrenToo = true){
 		if(_sprite != null){
 			_sprite.sortingLayerName = pLayer;
-			_sortingLayer = pLayer;
 		}
+		_sortingLayer = pLayer;
 
 		if(setChildrenToo){
 			foreach(Element e in _children){
