@@ -101,10 +101,16 @@ public class WMTweenUtils
 
 	public static WMTweenDef easeSlamInFromDir(Element pTarget, WMTweener pTweener, TWEEN_DIR pDir, float pDelay = 0)
 	{
+		float destX = pTarget.pos.x;
+		float destY = pTarget.pos.y;
+
 		_workPoint.toPoint(pTarget.pos);
 		_modifyWorkPointByDir(pDir);
 
-		return easeSlamIn(pTarget, pTweener, _workPoint.x, _workPoint.y, pDelay);
+		pTarget.pos.x = _workPoint.x;
+		pTarget.pos.y = _workPoint.y;
+
+		return easeSlamIn(pTarget, pTweener, destX, destY, pDelay);
 	}
 
 	public static WMTweenDef easeSlamIn(Element pTarget, WMTweener pTweener, float pDestX, float pDestY, float pDelay = 0)
