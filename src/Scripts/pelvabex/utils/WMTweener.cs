@@ -83,7 +83,7 @@ public class WMTweener
 		return def;
 	}
 
-	public void stop(object pTarget, string pThread = "def")
+	public void stop(object pTarget, string pThread = "")
 	{
 		if (_targets == null)
 			return;
@@ -184,6 +184,9 @@ class WMTweenTracker
 
 	private void _updateThread(float dt, string pThread)
 	{
+		if (false == _tweens.ContainsKey(pThread))
+			return;
+
 		if (_tweens[pThread].Count < 1)
 		{
 			_tweenRemoval.Add(pThread);
