@@ -81,8 +81,8 @@ public class VirtualInput : Element
 			_rect.height 	= pH * 2;
 		}
 
-		float spriteW = _sprite.bounds.size.x;
-		float spriteH = _sprite.bounds.size.y;
+		float spriteW = _sprite != null ? _sprite.bounds.size.x : 0;
+		float spriteH = _sprite != null ? _sprite.bounds.size.y : 0;
 
 
 		switch (_offset)
@@ -116,6 +116,13 @@ public class VirtualInput : Element
 
 		if (!_enabled)
 		{
+			if (_active)
+			{
+				WMCloud.instance.input.setVirtual(_id, false);
+				_hasTouch = false;
+				_defaultBehavior(dt);
+				_active = false;
+			}
 			return;
 		}
 		
