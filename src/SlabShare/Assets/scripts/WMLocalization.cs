@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 using UnityEngine;
@@ -163,7 +164,7 @@ public class WMLocalization
 		XmlNodeList nodes = xmlDoc.SelectSingleNode("strings").SelectNodes("string");
 		foreach (XmlNode node in nodes)
 		{
-			_data.Add(node.Attributes.GetNamedItem("id").InnerText, new WMLocalizedData(node.Attributes.GetNamedItem("fontName").InnerText, float.Parse(node.Attributes.GetNamedItem("fontScale").InnerText), float.Parse(node.Attributes.GetNamedItem("offsetX").InnerText), float.Parse(node.Attributes.GetNamedItem("offsetY").InnerText), node.InnerText));
+			_data.Add(node.Attributes.GetNamedItem("id").InnerText, new WMLocalizedData(node.Attributes.GetNamedItem("fontName").InnerText, float.Parse(node.Attributes.GetNamedItem("fontScale").InnerText, CultureInfo.InvariantCulture), float.Parse(node.Attributes.GetNamedItem("offsetX").InnerText, CultureInfo.InvariantCulture), float.Parse(node.Attributes.GetNamedItem("offsetY").InnerText, CultureInfo.InvariantCulture), node.InnerText));
 		}
 	}
 }
