@@ -230,7 +230,7 @@ public class ScreenBase
 
 	protected virtual void _onEventInput(INPUT_TYPE pInput, INPUT_PHASE pPhase, WMPointer pPointer)
 	{
-		if(_state != SCREEN_STATE.OPEN)
+		if(_state != SCREEN_STATE.OPEN || !_isOnTop)
 		{
 			return;
 		}
