@@ -86,6 +86,7 @@ public class DisplayAchievementPopup : DisplayBase
     public void openPopup()
     {
         _closed                 = false;
+        _openTimer              = _OPEN_TIMER;
         float rotationVal       = WMCloud.instance.random.getRandomFloat(5f, 15f);
 
         if (WMCloud.instance.random.getRandomInt(0, 1) == 0)
