@@ -705,13 +705,14 @@ class StationWrapAdv : StationWrap
 
     protected override void _generatePath()
     {
-        _lines = new Element[1 + _numHorizSegments];
+        int tHalf = 1 + _numHorizSegments;
+        _lines = new Element[2 * tHalf];
 
         WMLine tLine = new WMLine(0,0, _posOffset.x + ConstantsApp.STAGE_WIDTH * ((1f - _boardWidthMult) / 2f), _posOffset.y + ConstantsApp.STAGE_CENTER_Y + _CENTER_Y_OFFSET + UnityEngine.Random.Range(_MIN_VERT_CROSSOVER, _MAX_VERT_CROSSOVER));
         bool tLineUp = false;
         bool firstPoint = true;
 
-        for (int i = 0; i < _lines.Length; i++)
+        for (int i = 0; i < tHalf; i++)
         {
             tLine.p0.toPoint(tLine.p1);
             tLine.p1.to(_posOffset.x + ConstantsApp.STAGE_WIDTH * ((1f - _boardWidthMult) / 2f) + (Mathf.Ceil(i) * _horizSegmentWidth) , tLine.p1.y, 0);
@@ -781,10 +782,10 @@ class StationWrapAdv : StationWrap
         }
 
 
-        for (int i = 0; i < _lines.Length; i++)
+        for (int i = tHalf; i < _lines.Length; i++)
         {
             tLine.p0.toPoint(tLine.p1);
-            tLine.p1.to((_posOffset.x + ConstantsApp.STAGE_WIDTH) - (ConstantsApp.STAGE_WIDTH * ((1f - _boardWidthMult) / 2f)) - (Mathf.Ceil(i) * _horizSegmentWidth), tLine.p1.y, 0);
+            tLine.p1.to((_posOffset.x + ConstantsApp.STAGE_WIDTH) - (ConstantsApp.STAGE_WIDTH * ((1f - _boardWidthMult) / 2f)) - (Mathf.Ceil(i - tHalf) * _horizSegmentWidth), tLine.p1.y, 0);
             if (tLineUp)
             {
                 tLine.p1.y = _posOffset.y + ConstantsApp.STAGE_CENTER_Y + _CENTER_Y_OFFSET + UnityEngine.Random.Range(_MIN_VERT_CROSSOVER, _MAX_VERT_CROSSOVER);
