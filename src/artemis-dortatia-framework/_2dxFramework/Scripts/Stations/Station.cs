@@ -102,7 +102,7 @@ public abstract class Station {
 
 	public virtual void enable() {
 		Debug.Log("enable station called");
-    WMCloud.instance.modifyFloat(CLOUD.FLOAT_STATION_TIME, 0);
+    WMCloud.instance.setFloat(CLOUD.FLOAT_STATION_TIME, 0f);
 		Debug.Log("setting station active");
 		_isActive = true;
     _feedbackPosOk.particles[0].enableEmission = false;
