@@ -181,6 +181,7 @@ class StationForge : Station {
     _heatIndicator.resetBar();
     _tween.stop(_heatRange, "def");
     _heatVelocity                 = 0f;
+    _totalTime                    = 0f;
     _heatTimer                    = 0f;
     _heatProgress                 = 0f;
 
