@@ -851,6 +851,7 @@ class StationQuenchAdv : StationQuench
 	// ============================================================
 	protected override void _doMoveParticles(GRADE pGrade)
 	{
+		base._doMoveParticles(pGrade);
 		switch(pGrade)
 		{
 			case GRADE.PERFECT:
