@@ -1,4 +1,4 @@
-// Jobs 3-5: crafting from the armory, from the host; in this process, each station's scoring of a good and a bad play
+// Crafting from the armory, from the host; in this process, each station's scoring of a good and a bad play
 // (the crafting level built and played as Main and a player do) and the quality the result draws from it.
 using System;
 using System.Collections.Generic;

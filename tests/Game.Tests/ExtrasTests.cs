@@ -1,4 +1,4 @@
-// Jobs 8 to 11: settings kept across runs, reset data, an achievement's unlock rule, the store's paid and unpaid answers.
+// Settings kept across runs, reset data, an achievement's unlock rule, the store's paid and unpaid answers.
 using System.Collections.Generic;
 using System.Reflection;
 using Soomla.Store;

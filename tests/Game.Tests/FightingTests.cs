@@ -1,4 +1,4 @@
-// Job 7: a level fought from the host. The clips are art, so the hits their keyframes would send come by `event`:
+// A level fought from the host. The clips are art, so the hits their keyframes would send come by `event`:
 // the player's swing lands 0.3 s after the input (its attack time in player_attacks.xml), as the clip would.
 // Fighting controls (screen): tap anywhere to start, direction buttons up (831, 200) and down (831, 157) or swipes,
 // battalion attack (300, 110). The first enemy of level 1-1 (high) is in reach of a swing begun 3 s after the start.

@@ -1,4 +1,4 @@
-// Jobs 2 and 6: the story intro into the first fight, and the overworld's world and level choice with its locked and
+// The story intro into the first fight, and the overworld's world and level choice with its locked and
 // requirement messages, from the host. Overworld controls (screen): battle on the main menu (894, 130), Germania
 // (322, 613), Shogun (702, 532), level flags 1-5 (152, 659) (332, 629) (512, 599) (692, 629) (872, 659), fight (903, 112).
 using Xunit;

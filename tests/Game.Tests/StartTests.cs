@@ -1,4 +1,4 @@
-// Job 1 and 12: the start, from the host, and progress saved and loaded across runs.
+// The start, from the host, and progress saved and loaded across runs.
 using Xunit;
 
 public class StartTests
