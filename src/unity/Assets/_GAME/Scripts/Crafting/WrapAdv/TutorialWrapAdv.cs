@@ -55,11 +55,11 @@ internal class TutorialWrapAdv : StationWrapAdv
         _score = 210;
 
         _blackBG = _container.addElement<Element>(new Element(ASSET.NONE, SPRITE.white_block, "Element", _bg.pos.x, _bg.pos.y, 0.5f, 0f, 0f, 0f, 1f, _bg.scaleX * 102.75f, 150f, 0f, "Default", 1f).setColor(0f, 0f, 0f, 0.65f));
-        TextLocalized PApprCompressText = _blackBG.addElement<TextLocalized>(new TextLocalized("practice", FONT.NONE, TextAnchor.MiddleCenter, 0, 0f, 0, 0f, 0f, -5f, 0f, 0f, 0f, 1f, 0f, 0f, 0f, string.Empty));
-        PApprCompressText.alpha = 0.4f;
-        PApprCompressText.setSortingLayer("Particles", true);
-        PApprCompressText.scaleX /= _blackBG.scaleX;
-        PApprCompressText.scaleY /= _blackBG.scaleY;
+        TextLocalized practice = _blackBG.addElement<TextLocalized>(new TextLocalized("practice", FONT.NONE, TextAnchor.MiddleCenter, 0, 0f, 0, 0f, 0f, -5f, 0f, 0f, 0f, 1f, 0f, 0f, 0f, string.Empty));
+        practice.alpha = 0.4f;
+        practice.setSortingLayer("Particles", true);
+        practice.scaleX /= _blackBG.scaleX;
+        practice.scaleY /= _blackBG.scaleY;
 
         _tutHand = _container.addElement<Element>(new Element(ASSET.NONE, SPRITE.tutorial_hand_point, "Element", 0f, 0f, -30f, 0f, 0f, 0f, 1f, 0f, 0f, 0f, "UITop", 0f));
         _tutHand.setSortingLayer("UITop", true);
