@@ -47,9 +47,9 @@ internal class StationGrind : Station
 		this._wheelModel.addElement<Element>(new Element(ASSET.NONE, SPRITE.grind_wheel_stand, "Element", 0.01579952f, 0.17f, -1.346588f, 0f, -200f, 0f, 0.003953133f, 0f, 0f, 0f, "Default", 1f));
 		this._blade = this._container.addElement<GrindBlade>(new GrindBlade(this._tween, this._posOffset.x, this._posOffset.x, 408f, -400f));
 		this._weaponOffset = new WMPoint(0f, 0f, 0f);
-		this._flipArrow = this._container.addElement<Element>(new Element(ASSET.NONE, SPRITE.grind_swipe_arrow, "Element", (float)ConstantsApp.STAGE_WIDTH - 125f + this._posOffset.x, 401f, -360f, 0f, 0f, 0f, 1f, 0f, 0f, 0f, "Default", 1f));
+		this._flipArrow = this._container.addElement<Element>(new Element(ASSET.NONE, SPRITE.grind_swipe_arrow, "Element", ConstantsApp.STAGE_WIDTH - 125f + this._posOffset.x, 401f, -360f, 0f, 0f, 0f, 1f, 0f, 0f, 0f, "Default", 1f));
 		this._flipArrow.alpha = 0f;
-		this._flipText = this._container.addElement<TextLocalized>(new TextLocalized("flip", FONT.NONE, TextAnchor.MiddleCenter, 0, 0f, 0, (float)ConstantsApp.STAGE_WIDTH - 125f + this._posOffset.x, 450f, -300f, 0f, 0f, 0f, 1f, 0f, 0f, 0f, string.Empty));
+		this._flipText = this._container.addElement<TextLocalized>(new TextLocalized("flip", FONT.NONE, TextAnchor.MiddleCenter, 0, 0f, 0, ConstantsApp.STAGE_WIDTH - 125f + this._posOffset.x, 450f, -300f, 0f, 0f, 0f, 1f, 0f, 0f, 0f, string.Empty));
 		this._flipText.alpha = 0f;
 		this._sparksBad = this._container.addElement<ParticleElement>(new ParticleElement(ASSET.Crafting_Grind_Sparks_1, SPRITE.NONE, string.Empty, this._posOffset.x + 662f, 460f, -400f, 0f, 0f, 0f, 1f, 0f, 0f, 0f, "Default", 1f));
 		this._sparksGood = this._container.addElement<ParticleElement>(new ParticleElement(ASSET.Crafting_Grind_Sparks_2, SPRITE.NONE, string.Empty, this._posOffset.x + 662f, 460f, -400f, 0f, 0f, 0f, 1f, 0f, 0f, 0f, "Default", 1f));
@@ -141,9 +141,9 @@ internal class StationGrind : Station
 		}
 		this._blade.x += this._weaponDragVel;
 		this._weaponDragVel *= 0.9f;
-		if (this._blade.x > this._posOffset.x + (float)ConstantsApp.STAGE_WIDTH)
+		if (this._blade.x > this._posOffset.x + ConstantsApp.STAGE_WIDTH)
 		{
-			this._blade.x = this._posOffset.x + (float)ConstantsApp.STAGE_WIDTH;
+			this._blade.x = this._posOffset.x + ConstantsApp.STAGE_WIDTH;
 		}
 		else if (this._blade.x < this._posOffset.x)
 		{
@@ -479,8 +479,7 @@ internal class StationGrind : Station
 		}
 		if (pPointer.swipe != POINTER_SWIPE.NONE)
 		{
-			POINTER_SWIPE swipe = pPointer.swipe;
-			if (swipe == POINTER_SWIPE.UP)
+			if (pPointer.swipe == POINTER_SWIPE.UP)
 			{
 				if (pPhase == INPUT_PHASE.MOVE)
 				{

@@ -222,8 +222,7 @@ internal class TutorialQuench : StationQuench {
 					}
 				}
 			} else {
-				INPUT_PHASE phase = pPhase;
-				if (phase == INPUT_PHASE.MOVE) {
+				if (pPhase == INPUT_PHASE.MOVE) {
 					if (_swiping) {
 						_doMove(MOVE_TYPE.SWIPE_UP);
 					}

@@ -328,8 +328,7 @@ public class ScreenCollection : ScreenBase
         }
         _gotInput = true;
 
-        INPUT_TYPE type = pInput;
-        if (type == INPUT_TYPE.MOUSE)
+        if (pInput == INPUT_TYPE.MOUSE)
         {
             switch (pPhase)
             {

@@ -40,8 +40,7 @@ public class ScreenCraftingGameplayMenu : ScreenGameplayMenu
         }
         _gotInput = true;
 
-        INPUT_TYPE type = pInput;
-        if (type == INPUT_TYPE.MOUSE)
+        if (pInput == INPUT_TYPE.MOUSE)
         {
             if (pPhase == INPUT_PHASE.DOWN)
             {

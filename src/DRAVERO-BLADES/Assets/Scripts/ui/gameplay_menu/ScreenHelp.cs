@@ -39,7 +39,7 @@ public class ScreenHelp : ScreenBase
 			"Element",
 			0, 0, 0,
 			0, 0, 0,
-			(float)ConstantsApp.STAGE_WIDTH / 1024, 0, 0, 0));
+			ConstantsApp.STAGE_WIDTH / 1024, 0, 0, 0));
 
 		// Title
 		_tray.addElement(new TextLocalized("help", FONT.NONE, TextAnchor.MiddleCenter, 0, 0,

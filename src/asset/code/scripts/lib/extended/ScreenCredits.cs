@@ -396,9 +396,7 @@ public class ScreenCredits : ScreenBase {
 	// EVENTS
 	//
 	protected override void _onEventInput(INPUT_TYPE pInput, INPUT_PHASE pPhase, WMPointer pPointer) {
-	SCREEN_STATE state	= _state;
-	
-	if(state != SCREEN_STATE.OPEN) {
+	if(_state != SCREEN_STATE.OPEN) {
 		return;
 	}
 	
