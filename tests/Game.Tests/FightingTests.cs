@@ -54,6 +54,13 @@ public class FightingTests
 	}
 
 	[Fact]
+	public void aLevelIsFoughtUnderAVirtualButtonLayoutOfTheControls()
+	{
+		string _data = Play.savedGame(pGame => { _veteran(pGame); pGame.setToNextControl(); });
+		Assert.Equal("1", _combo(_scenes(Play.host(_data, _LEVEL_1, _SWING_HIGH))[0]));
+	}
+
+	[Fact]
 	public void aSwipeOfTheWrongKindThrowsThePlayerBackAndOfTheRightKindKills()
 	{
 		string _data = Play.savedGame(pGame => { _veteran(pGame); pGame.controlType = CONTROL_TYPE.SWIPES; });

@@ -1671,50 +1671,68 @@ public class ScreenFightingHud : ScreenBase
 			break;
 			
 		case ControlType.VirtualButtonsLeft:
-			_leftInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 130, ConstantsApp.STAGE_CENTER_Y - 110, 0);
-			_backInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 130, ConstantsApp.STAGE_CENTER_Y - 50, 0);
-			_forwardInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 245, ConstantsApp.STAGE_CENTER_Y - 110, 0);
-			_rightInput.pos.to (-ConstantsApp.STAGE_CENTER_X + 245, ConstantsApp.STAGE_CENTER_Y - 50, 0);
+			if (_forwardInput != null)
+			{
+				_leftInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 130, ConstantsApp.STAGE_CENTER_Y - 110, 0);
+				_backInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 130, ConstantsApp.STAGE_CENTER_Y - 50, 0);
+				_forwardInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 245, ConstantsApp.STAGE_CENTER_Y - 110, 0);
+				_rightInput.pos.to (-ConstantsApp.STAGE_CENTER_X + 245, ConstantsApp.STAGE_CENTER_Y - 50, 0);
+			}
 			_pauseButton.pos.to (ConstantsApp.STAGE_CENTER_X - 57.5f, -ConstantsApp.STAGE_CENTER_Y + 47.5f,0);
 			break;
 			
 		case ControlType.VirtualButtonsRight:
+			if (_forwardInput != null)
+			{
 				_forwardInput.pos.to(ConstantsApp.STAGE_CENTER_X - 130, ConstantsApp.STAGE_CENTER_Y - 110,0);
 				_rightInput.pos.to(ConstantsApp.STAGE_CENTER_X - 130, ConstantsApp.STAGE_CENTER_Y - 50,0);
 				_leftInput.pos.to(ConstantsApp.STAGE_CENTER_X - 245, ConstantsApp.STAGE_CENTER_Y - 110,0);
 				_backInput.pos.to(ConstantsApp.STAGE_CENTER_X - 245, ConstantsApp.STAGE_CENTER_Y - 50, 0);
-				_pauseButton.pos.to(-(ConstantsApp.STAGE_CENTER_X - 57.5f),-ConstantsApp.STAGE_CENTER_Y + 47.5f,0);
+			}
+			_pauseButton.pos.to(-(ConstantsApp.STAGE_CENTER_X - 57.5f),-ConstantsApp.STAGE_CENTER_Y + 47.5f,0);
 			break;
 			
 		case ControlType.VirtualButtonsSplit:
-			_forwardInput.pos.to(ConstantsApp.STAGE_CENTER_X - 255, ConstantsApp.STAGE_CENTER_Y - 110,0);
-			_rightInput.pos.to(ConstantsApp.STAGE_CENTER_X - 255, ConstantsApp.STAGE_CENTER_Y - 50,0);
-			_leftInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 130, ConstantsApp.STAGE_CENTER_Y - 110,0);
-			_backInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 130, ConstantsApp.STAGE_CENTER_Y - 50, 0);
+			if (_forwardInput != null)
+			{
+				_forwardInput.pos.to(ConstantsApp.STAGE_CENTER_X - 255, ConstantsApp.STAGE_CENTER_Y - 110,0);
+				_rightInput.pos.to(ConstantsApp.STAGE_CENTER_X - 255, ConstantsApp.STAGE_CENTER_Y - 50,0);
+				_leftInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 130, ConstantsApp.STAGE_CENTER_Y - 110,0);
+				_backInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 130, ConstantsApp.STAGE_CENTER_Y - 50, 0);
+			}
 			_pauseButton.pos.to(ConstantsApp.STAGE_CENTER_X - 57.5f,-ConstantsApp.STAGE_CENTER_Y + 47.5f,0);
 			break;
 		
 			case ControlType.VirtualButtonsLeftBig:
-			_leftInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 130, ConstantsApp.STAGE_CENTER_Y - 130, 0);
-			_backInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 130, ConstantsApp.STAGE_CENTER_Y - 50, 0);
-			_forwardInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 275, ConstantsApp.STAGE_CENTER_Y - 130, 0);
-			_rightInput.pos.to (-ConstantsApp.STAGE_CENTER_X + 275, ConstantsApp.STAGE_CENTER_Y - 50, 0);
+			if (_forwardInput != null)
+			{
+				_leftInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 130, ConstantsApp.STAGE_CENTER_Y - 130, 0);
+				_backInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 130, ConstantsApp.STAGE_CENTER_Y - 50, 0);
+				_forwardInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 275, ConstantsApp.STAGE_CENTER_Y - 130, 0);
+				_rightInput.pos.to (-ConstantsApp.STAGE_CENTER_X + 275, ConstantsApp.STAGE_CENTER_Y - 50, 0);
+			}
 			_pauseButton.pos.to (ConstantsApp.STAGE_CENTER_X - 57.5f, -ConstantsApp.STAGE_CENTER_Y + 47.5f,0);
 			break;
 			
 		case ControlType.VirtualButtonsRightBig:
+			if (_forwardInput != null)
+			{
 				_forwardInput.pos.to(ConstantsApp.STAGE_CENTER_X - 130, ConstantsApp.STAGE_CENTER_Y - 130,0);
 				_rightInput.pos.to(ConstantsApp.STAGE_CENTER_X - 130, ConstantsApp.STAGE_CENTER_Y - 50,0);
 				_leftInput.pos.to(ConstantsApp.STAGE_CENTER_X - 275, ConstantsApp.STAGE_CENTER_Y - 130,0);
 				_backInput.pos.to(ConstantsApp.STAGE_CENTER_X - 275, ConstantsApp.STAGE_CENTER_Y - 50, 0);
-				_pauseButton.pos.to(-(ConstantsApp.STAGE_CENTER_X - 57.5f),-ConstantsApp.STAGE_CENTER_Y + 47.5f,0);
+			}
+			_pauseButton.pos.to(-(ConstantsApp.STAGE_CENTER_X - 57.5f),-ConstantsApp.STAGE_CENTER_Y + 47.5f,0);
 			break;
 			
 		case ControlType.VirtualButtonsSplitBig:
-			_forwardInput.pos.to(ConstantsApp.STAGE_CENTER_X - 285, ConstantsApp.STAGE_CENTER_Y - 130,0);
-			_rightInput.pos.to(ConstantsApp.STAGE_CENTER_X - 285, ConstantsApp.STAGE_CENTER_Y - 50,0);
-			_leftInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 130, ConstantsApp.STAGE_CENTER_Y - 130,0);
-			_backInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 130, ConstantsApp.STAGE_CENTER_Y - 50, 0);
+			if (_forwardInput != null)
+			{
+				_forwardInput.pos.to(ConstantsApp.STAGE_CENTER_X - 285, ConstantsApp.STAGE_CENTER_Y - 130,0);
+				_rightInput.pos.to(ConstantsApp.STAGE_CENTER_X - 285, ConstantsApp.STAGE_CENTER_Y - 50,0);
+				_leftInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 130, ConstantsApp.STAGE_CENTER_Y - 130,0);
+				_backInput.pos.to(-ConstantsApp.STAGE_CENTER_X + 130, ConstantsApp.STAGE_CENTER_Y - 50, 0);
+			}
 			_pauseButton.pos.to(ConstantsApp.STAGE_CENTER_X - 57.5f,-ConstantsApp.STAGE_CENTER_Y + 47.5f,0);
 			break;
 			
