@@ -28,7 +28,7 @@ public class CraftingTests
 	[Fact]
 	public void theArmoryCraftsTheWeaponsNextStationWithItsMaterialsThenRefusesWhatTheyNoLongerPay()
 	{
-		string _data = Play.savedGame(pGame => { pGame.invCoins = 150; pGame.invBronze = 20; pGame.tutorialForgeAdv = false; });
+		string _data = Play.savedGame(pGame => { pGame.invCoins = 150; pGame.invBronze = 20; pGame.tutorialForge = false; });
 		string _output = Play.host(_data, "wait 10", "tap 130 130", "wait 3", "scene", "tap 121 106", "wait 10", "tap 512 384", "down 200 268", "wait 45", "up 200 268", "scene",
 			"wait 10", "tap 120 120", "wait 3", "tap 121 106", "wait 2", "scene", "tap 512 299", "wait 1", "tap 963 703", "wait 3", "scene");
 		string[] _scenes = _output.Split("> scene\n");
@@ -79,6 +79,14 @@ public class CraftingTests
 	}
 
 	[Fact]
+	public void aCommonWeaponIsForgedAtTheBasicForge()
+	{
+		string _data = Play.savedGame(pGame => { pGame.invCoins = 150; pGame.invBronze = 20; });
+		string _output = Play.host(_data, "wait 10", "tap 130 130", "wait 3", "tap 121 106", "wait 10", "tap 512 384", "wait 2", "scene");
+		Assert.Contains("\"Heat the metal: hold left or right to keep the heat inside the moving zone.\"", _output);
+	}
+
+	[Fact]
 	public void theResultAddsTheXpOfTheQualityAndNamesIt()
 	{
 		foreach (SCORE _quality in new SCORE[] { SCORE.GOLD, SCORE.BRONZE }) {
@@ -103,7 +111,7 @@ public class CraftingTests
 		Play.savedGame(pGame => {
 			pGame.currWeapon = pGame.weapons[pWeapon];
 			for (int i = 0; i < pStation; i++) pGame.currWeapon.upgrade(0);
-			pGame.tutorialForgeAdv = pGame.tutorialHammer = pGame.tutorialQuench = pGame.tutorialGrind = pGame.tutorialWrap = false;
+			pGame.tutorialForge = pGame.tutorialHammer = pGame.tutorialQuench = pGame.tutorialGrind = pGame.tutorialWrap = false;
 		});
 		Play.scene();
 		WMCloud.instance.localization.init();

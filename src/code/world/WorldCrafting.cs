@@ -202,11 +202,11 @@ public class WorldCrafting : World {
             case STATION.STATION_FORGE:
                 if (SaveData.savedGame.currWeapon.weaponClass == WEAPON_CLASS.COMMON || SaveData.savedGame.currWeapon.weaponClass == WEAPON_CLASS.UNCOMMON)
                 {
-                    this._stations[STATION.STATION_FORGE] = new TutorialForgeAdv(this._tween, this._elementManager, 0f, 0f, SaveData.savedGame.tutorialForgeAdv);
+                    this._stations[STATION.STATION_FORGE] = new TutorialForge(this._tween, this._elementManager, 0f, 0f, SaveData.savedGame.tutorialForge);
                 }
                 else
                 {
-                    this._stations[STATION.STATION_FORGE] = new TutorialForge(this._tween, this._elementManager, 0f, 0f, SaveData.savedGame.tutorialForge);
+                    this._stations[STATION.STATION_FORGE] = new TutorialForgeAdv(this._tween, this._elementManager, 0f, 0f, SaveData.savedGame.tutorialForgeAdv);
                 }
                 break;
             case STATION.STATION_HAMMER:
