@@ -87,6 +87,24 @@ public class CraftingTests
 	}
 
 	[Fact]
+	public void aHammerTapOnABigRingIsGoodAndOnlyOnceTheRingHasShrunkIsItPerfect()
+	{
+		scene(WEAPON.SWORD_CONAN, 1);
+		begin();
+		GameObject _ring = null;
+		for (int i = 0; i < 35 * 5 && _ring == null; i++) { Play.frame(); _ring = seen("glow_round").FirstOrDefault(); }
+		for (int i = 0; i < 8; i++) Play.frame();
+		WMCloud.instance.sound.stopClip(SOUND.Ilmarinen_hammer); // still playing from an earlier crafting in this process
+		WMCloud.instance.sound.stopClip(SOUND.sword_small_clang07);
+		Play.tap(screen(_ring).x, screen(_ring).y);
+		Assert.True(WMCloud.instance.sound.isPlaying(SOUND.sword_small_clang07));
+		Assert.False(WMCloud.instance.sound.isPlaying(SOUND.Ilmarinen_hammer));
+		Action _perfect = player(STATION.STATION_HAMMER, true);
+		for (int i = 0; i < 35 * 2 && !WMCloud.instance.sound.isPlaying(SOUND.Ilmarinen_hammer); i++) _perfect();
+		Assert.True(WMCloud.instance.sound.isPlaying(SOUND.Ilmarinen_hammer));
+	}
+
+	[Fact]
 	public void theResultAddsTheXpOfTheQualityAndNamesIt()
 	{
 		foreach (SCORE _quality in new SCORE[] { SCORE.GOLD, SCORE.BRONZE }) {

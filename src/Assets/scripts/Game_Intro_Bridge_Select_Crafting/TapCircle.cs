@@ -177,7 +177,7 @@ class TapCircle: Element
 
 		if (_dontTap)
 			WMCloud.instance.sound.playClip(SOUND.scrape1_high, 0.5f, true, false, false, 0.9f + UnityEngine.Random.value * 0.2f);
-		else if (Mathf.Abs(0.3f - ring.scale) < 2000)
+		else if (Mathf.Abs(0.3f - ring.scale) < .35f)
 		{
 			WMCloud.instance.modifyInt(CLOUD.INT_PROGRESS, 1);
 			_helper.setText("perfect");
